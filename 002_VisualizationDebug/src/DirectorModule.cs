@@ -1,0 +1,44 @@
+using System;
+using System.Windows.Forms;
+using Base;
+using Base.Controller;
+using Base.Controller.Events;
+using Base.View;
+using VisualizationDebug.WalkThrough;
+
+namespace VisualizationDebug
+{
+	/// <summary>
+	/// Starts the splash screen, then launches the game once it ends.
+	/// </summary>
+	class DirectorModule : TModule
+	{
+		public DirectorModule()
+		{
+			ModuleType = ModuleTypes.Notification;
+		}
+
+		protected override void SetUpView(TView view, TController controller)
+		{
+			view.CreateBaseLayers();
+			view.ShowLayer(TViewLayersNames.Game);
+			view.ShowLayer(TViewLayersNames.Background);
+		}
+
+		protected override void SetUpController(TController controller)
+		{
+			controller.AddEventHandler("SplashEnded", splashEnded);
+			var si = StoredEventEventArgs.Stored("SplashStart", this, EventArgs.Empty);
+			// Splash start is stored in the controller's operative store for later dispatch rather
+			// than fired now.
+			controller.AddToOperativeStore("SplashStart", si);
+		}
+
+		void splashEnded(object sender, EventArgs e)
+		{
+			// Unsubscribes first so a repeated SplashEnded cannot start the game twice.
+			_controller.RemoveEventHandler("SplashEnded", splashEnded);
+			_controller.StartEvent("WTStart", this, EventArgs.Empty);
+		}
+	}
+}

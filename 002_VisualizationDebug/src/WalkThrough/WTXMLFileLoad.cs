@@ -1,0 +1,54 @@
+using System.IO;
+using System.Xml;
+
+namespace VisualizationDebug.WalkThrough
+{
+    class WTXMLFileLoad
+    {
+        private ExtractForLoad _extract;
+
+        public string FileName { get; protected set; }
+        public WTXMLFileLoad(string fileName, ExtractForLoad extract)
+        {            
+            FileName = fileName;
+            _extract = extract;
+        }
+
+        /// <summary>
+        /// Reads nothing when the file is missing. Every child of the root's first child is passed
+        /// to the extractor, with comments skipped.
+        /// </summary>
+        public void Load()
+        {
+            if (File.Exists(FileName))
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(FileName);
+
+                // Assumes the root element is the document's first child. A leading XML
+                // declaration would make this the declaration node instead.
+                var elements = doc.FirstChild;
+                elements = elements.FirstChild;
+
+                for (var el = elements; el != null; el = el.NextSibling)
+                {
+                    if (el.NodeType == XmlNodeType.Comment) continue;
+                    _extract(el);
+                }
+            }
+        }
+
+        public static string GetAttributeValue(XmlNode root, string attribute)
+        {
+            // Returns an empty string, never null, when the node has no attributes or lacks the
+            // named one.
+            var res = "";
+            if (root.Attributes != null)
+            {
+                var xmlAttribute = root.Attributes.GetNamedItem(attribute);
+                if (xmlAttribute != null) res = xmlAttribute.Value;
+            }
+            return res;
+        }
+    }
+}
