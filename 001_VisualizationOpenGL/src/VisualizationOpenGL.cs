@@ -76,7 +76,7 @@ namespace VisualizationOpenGL
         protected override void InitVisualization2()
         {
             _formOpenGl = new FormOpenGL();
-            _formOpenGl.Size = new Size(CanvasHeight, CanvasWidth);
+            _formOpenGl.Size = new Size(CanvasWidth, CanvasHeight);
             _formOpenGl.KeyPreview = true;
 
             _formOpenGl.oglView.AccumBits = 0;
