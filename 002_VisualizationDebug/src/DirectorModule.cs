@@ -15,7 +15,7 @@ namespace VisualizationDebug
 	{
 		public DirectorModule()
 		{
-			ModuleType = ModuleTypes.Notification;
+			ModuleType = TModuleTypes.Notification;
 		}
 
 		protected override void SetUpView(TView view, TController controller)
@@ -28,10 +28,19 @@ namespace VisualizationDebug
 		protected override void SetUpController(TController controller)
 		{
 			controller.AddEventHandler("SplashEnded", splashEnded);
+			controller.AddEventHandler("SplashStart", splashStart);
 			var si = StoredEventEventArgs.Stored("SplashStart", this, EventArgs.Empty);
 			// Splash start is stored in the controller's operative store for later dispatch rather
 			// than fired now.
 			controller.AddToOperativeStore("SplashStart", si);
+		}
+
+		void splashStart(object sender, EventArgs e)
+		{
+			_controller.RemoveEventHandler("SplashStart", splashStart);
+			SplashView splash = new SplashView(_controller);
+			splash.Show();
+			_controller.StartEvent("ViewAddObject", this, ViewObjectEventArgs.vObj(TViewLayersNames.Game, splash));
 		}
 
 		void splashEnded(object sender, EventArgs e)

@@ -261,8 +261,8 @@ namespace VisualizationDebug.WalkThrough
             public override Type BindToType(string assemblyName, string typeName)
             {
                 // Types named in the old namespace without ".Blocks" are moved into the Blocks
-                // namespace before lookup.
-                if (typeName.IndexOf("Debug.WalkThrough.Blocks") <= 1)
+                // namespace before lookup, unless the name is a type of its own (WTTypeBlocks).
+                if (typeName.IndexOf("Debug.WalkThrough.Blocks") <= 1 && Type.GetType(typeName) == null)
                 {
                     typeName=typeName.Replace("VisualizationDebug.WalkThrough","VisualizationDebug.WalkThrough.Blocks");
                 }

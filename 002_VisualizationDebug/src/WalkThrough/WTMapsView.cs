@@ -110,6 +110,9 @@ namespace VisualizationDebug.WalkThrough
                 }
                 WTModule.Maps[mapNum].SetValue(columnNum, -1);
             }
+            // A and D move the edited column over the eight columns of a row.
+            if (inp.IsKeyPressed(Keys.A) && columnNum > 0) columnNum--;
+            if (inp.IsKeyPressed(Keys.D) && columnNum < 7) columnNum++;
 
 			if (inp.IsKeyPressed(Keys.RButton))
 			{

@@ -1,12 +1,11 @@
-using VisualizationDebug.Base;
-using VisualizationDebug.Base.Controller;
-using VisualizationDebug.Base.Serializable;
-using VisualizationDebug.Base.Controller.Events;
+using Base;
+using Base.Controller;
+using Base.Controller.Events;
 using System.IO;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using VisualizationDebug.Base.View;
+using Base.View;
 using NAudio.Wave;
 using System.Windows.Forms;
 using System.Security.Cryptography;
@@ -23,7 +22,7 @@ namespace VisualizationDebug.WalkThrough
     {
 		public WTModule ()
 		{
-			ModuleType = TModuleType.WT;
+			ModuleType = TModuleTypes.WT;
 		}
 		
 		protected override void SetUpController(Base.Controller.TController controller)

@@ -3,6 +3,7 @@ using Base;
 using Base.Controller;
 using Base.Controller.Events;
 using Base.Model;
+using VisualizationDebug.WalkThrough.Blocks;
 
 namespace VisualizationDebug.WalkThrough
 {

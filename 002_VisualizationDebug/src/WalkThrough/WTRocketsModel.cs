@@ -91,7 +91,7 @@ namespace VisualizationDebug.WalkThrough
 
         override public void ClearLinks()
         {
-            _controller.StartEvent("SoundUnLoad", this, MessageEventArgs.Msg("WTRocketStart"));
+            _controller.StartEvent("SoundUnload", this, MessageEventArgs.Msg("WTRocketStart"));
 
             _controller.RemoveEventHandler("WTRocketAutoStart2", RocketAutoStartEH);
             _controller.RemoveEventHandler("Keyboard", keyboardEH);
@@ -210,7 +210,7 @@ namespace VisualizationDebug.WalkThrough
         private void UpgradeUpdate(object sender, WTUpgradesEventArgs uea)
         {
             // Upgrades only add, so the same upgrade sent twice counts twice.
-            if (uea.Upgrade.UpgradeType == EnumUpgrades.Rockets2 && uea.Upgrade.IsSetted)
+            if (uea.Upgrade.UpgradeType == EnumUpgrades.Warheads1 && uea.Upgrade.IsSetted)
             {
                 countRocketsAuto++;
                 RadiusAdd += 2;

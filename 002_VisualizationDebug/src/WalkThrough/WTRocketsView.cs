@@ -6,6 +6,7 @@ using Base.Controller;
 using System;
 using Base.Controller.Events;
 using System.Collections.Generic;
+using VisualizationDebug.WalkThrough.Blocks;
 
 namespace VisualizationDebug.WalkThrough {
 	/// <summary>

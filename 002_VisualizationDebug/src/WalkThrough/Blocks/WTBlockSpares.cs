@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Base.Graph;
 using Base.Controller;
 using Base.Controller.Events;
 

@@ -1,7 +1,7 @@
 using System;
-using VisualizationDebug.Base;
-using VisualizationDebug.Base.Controller;
-using VisualizationDebug.Base.Controller.Events;
+using Base;
+using Base.Controller;
+using Base.Controller.Events;
 
 namespace VisualizationDebug.WalkThrough.Blocks
 {
