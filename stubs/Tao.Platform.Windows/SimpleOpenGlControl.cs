@@ -62,7 +62,8 @@ namespace Tao.Platform.Windows
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            if (_context == IntPtr.Zero) { base.OnPaint(e); return; }
+            // Without a GL context (the form on its own) the control shows its back colour.
+            if (_context == IntPtr.Zero) { e.Graphics.Clear(BackColor); base.OnPaint(e); return; }
             if (AutoMakeCurrent) glXMakeCurrent(_display, Handle, _context);
             base.OnPaint(e);
             if (AutoFinish) Gl.glFinish();
