@@ -151,6 +151,8 @@ namespace VisualizationDebug.WalkThrough
 					}
 					else
 					{
+						// The row may have been chosen with W/S, which selects no level.
+						_controller.StartEvent("WTLevelSelect", this, IntegerEventArgs.Send(mapNum));
 						_controller.AddToOperativeStore(this,
 						                                StoredEventEventArgs.Stored("WTMapsViewEnd", this, EventArgs.Empty));
 						_controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds( 10, "WTGameStart", this, EventArgs.Empty));
