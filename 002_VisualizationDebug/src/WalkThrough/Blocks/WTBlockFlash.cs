@@ -72,9 +72,13 @@ namespace VisualizationDebug.WalkThrough.Blocks
             Init(seconds);
         }
 
+        /// <summary>
+        /// Its pending toggle goes too, or it would drive the block reloaded under the same code.
+        /// </summary>
         public override void Delete()
         {
             _controller.RemoveEventHandler("WTBlockFlash" + codeNum, flash);
+            _controller.RemoveEvent("WTBlockFlash" + codeNum);
             base.Delete();
         }
 
