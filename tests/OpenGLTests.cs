@@ -207,6 +207,8 @@ namespace Tests
                     Assert.True(form.Visible);
                     Assert.Equal(new Rectangle(0, 0, 800, 600), form.oglView.Bounds);
                 }
+                // The game lays its canvas over the whole form, so the client area is that canvas.
+                Assert.Equal(new Size(1024, 768), gl.Form.ClientSize);
             });
         }
     }

@@ -127,7 +127,6 @@ namespace Tests
             new TView(c, new RecordingProvider());
             SetUps.Clear();
             c.LoadModules(typeof(ModuleTests).Assembly);
-            c.LoadModules(typeof(ModuleTests).Assembly);
             Assert.Equal(new[] { "First controller", "First view True", "Second controller", "Second view True" }, SetUps);
         }
     }

@@ -5,7 +5,7 @@ namespace Base
 {
     /// <summary>
     /// Passes key and mouse button messages of every window of the program to the controller,
-    /// mouse buttons as Keys.LButton, Keys.RButton and Keys.MButton. Messages go on unchanged.
+    /// mouse buttons as Keys.LButton and Keys.RButton. Messages go on unchanged.
     /// </summary>
     internal class TInputFilter : IMessageFilter
     {
@@ -21,11 +21,9 @@ namespace Base
             switch (m.Msg)
             {
                 case 0x100: // WM_KEYDOWN
-                case 0x104: // WM_SYSKEYDOWN
                     _controller.KeyDown((Keys)m.WParam.ToInt32() & Keys.KeyCode);
                     break;
                 case 0x101: // WM_KEYUP
-                case 0x105: // WM_SYSKEYUP
                     _controller.KeyUp((Keys)m.WParam.ToInt32() & Keys.KeyCode);
                     break;
                 case 0x201: // WM_LBUTTONDOWN, then its double click
@@ -41,13 +39,6 @@ namespace Base
                     break;
                 case 0x205:
                     _controller.KeyUp(Keys.RButton);
-                    break;
-                case 0x207: // WM_MBUTTONDOWN, then its double click
-                case 0x209:
-                    _controller.KeyDown(Keys.MButton);
-                    break;
-                case 0x208:
-                    _controller.KeyUp(Keys.MButton);
                     break;
             }
             return false;

@@ -45,6 +45,7 @@ namespace VisualizationOpenGL
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(1024, 768);
             this.Controls.Add(this.oglView);
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "FormOpenGL";
             this.Text = "OpenGL";
             this.ResumeLayout(false);

@@ -33,7 +33,6 @@ namespace Base.Controller
         private readonly Dictionary<string, Stack<List<EventHandler<EventArgs>>>> _pushed = new Dictionary<string, Stack<List<EventHandler<EventArgs>>>>();
         private readonly List<StoredItem> _store = new List<StoredItem>();
         private readonly List<StoredItem> _operativeStore = new List<StoredItem>();
-        private readonly List<TModule> _modules = new List<TModule>();
 
         private readonly HashSet<Keys> _keysDown = new HashSet<Keys>();
         /// <summary>
@@ -188,19 +187,18 @@ namespace Base.Controller
         }
 
         /// <summary>
-        /// Creates each TModule subclass of the assemblies that is not loaded yet and sets it up
-        /// once, in the order of ModuleType, so the common modules that make the base layers come
-        /// before those that add layers beside them.
+        /// Creates each TModule subclass of the assembly and sets it up once, in the order of
+        /// ModuleType, so the common modules that make the base layers come before those that add
+        /// layers beside them.
         /// </summary>
-        public void LoadModules(params Assembly[] assemblies)
+        public void LoadModules(Assembly assembly)
         {
-            List<TModule> created = assemblies.SelectMany(a => a.GetTypes())
-                .Where(t => t.IsSubclassOf(typeof(TModule)) && !t.IsAbstract && _modules.All(m => m.GetType() != t))
+            List<TModule> created = assembly.GetTypes()
+                .Where(t => t.IsSubclassOf(typeof(TModule)) && !t.IsAbstract)
                 .Select(t => (TModule)Activator.CreateInstance(t, true))
                 .OrderBy(m => m.ModuleType).ThenBy(m => m.GetType().FullName).ToList();
             foreach (TModule module in created)
             {
-                _modules.Add(module);
                 module.SetUp(this, View);
             }
         }

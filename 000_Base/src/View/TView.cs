@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Base.Controller;
@@ -51,11 +50,10 @@ namespace Base.View
         /// </summary>
         public void AddLayer(string name, string anchorLayer, int shift, bool visible = true)
         {
-            if (Find(name) != null) return;
             Layer layer = new Layer { Name = name, Visible = visible };
             int anchor = _layers.FindIndex(l => l.Name == anchorLayer);
             if (anchor < 0) _layers.Add(layer);
-            else _layers.Insert(Math.Min(anchor + shift, _layers.Count), layer);
+            else _layers.Insert(anchor + shift, layer);
         }
 
         public void ShowLayer(string name)
