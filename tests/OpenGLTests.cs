@@ -182,14 +182,41 @@ namespace Tests
         {
             gl.Run(() =>
             {
+                var stacks = new int[4];
                 DrawFrame(p =>
                 {
                     p.SetColor(255, 0, 0);
                     p.DrawTexture(500, 400, "WTUPG1");
+                    // Blending and texturing end with the draw: the circle after it is plain yellow.
+                    p.SetColor(Color.Yellow);
+                    p.Circle(700, 600, 40);
+                    gl.Provider.DrawCursor(300, 200);
+                    // A frame past the end of the 4 x 4 tile sheet draws nothing and leaves GL's
+                    // stacks as they were.
+                    Gl.glGetIntegerv(Gl.GL_ATTRIB_STACK_DEPTH, out stacks[0]);
+                    Gl.glGetIntegerv(Gl.GL_MODELVIEW_STACK_DEPTH, out stacks[1]);
+                    p.DrawTexturePart(100, 100, "WTTexture", 16, 16, 16);
+                    Gl.glGetIntegerv(Gl.GL_ATTRIB_STACK_DEPTH, out stacks[2]);
+                    Gl.glGetIntegerv(Gl.GL_MODELVIEW_STACK_DEPTH, out stacks[3]);
                 });
                 Assert.Equal(Color.FromArgb(70, 130, 180), At(500, 400));
                 Assert.Equal(Color.FromArgb(70, 130, 180), At(485, 415));
                 Assert.Equal(Background, At(520, 400));
+                Assert.True(Near(740, 600, Color.Yellow));
+                Assert.Equal(Color.White.ToArgb(), At(300, 200).ToArgb());
+                Assert.Equal(Background, At(100, 100));
+                Assert.Equal(stacks[0], stacks[2]);
+                Assert.Equal(stacks[1], stacks[3]);
+
+                // The masked draw covers the 1024 x 768 picture, textured, not a 768 x 1024 one.
+                DrawFrame(p =>
+                {
+                    p.SetColor(0, 0, 0);
+                    p.DrawTextureMasked(0, 0, "WTBGMain", "WTBGMain");
+                });
+                Assert.NotEqual(Color.Black.ToArgb(), At(100, 100).ToArgb());
+                Assert.NotEqual(Background, At(100, 100));
+                Assert.Equal(At(100, 100), At(1000, 700));
             });
         }
 

@@ -365,8 +365,8 @@ namespace VisualizationOpenGL
                 texStruct.refs = 1;
                 _textures.Add(textureName, texStruct);
                 success = true;
-                Il.ilDeleteImages(1, ref ilImageId);
             }
+            Il.ilDeleteImages(1, ref ilImageId);
             return success;
         }
 
@@ -407,8 +407,8 @@ namespace VisualizationOpenGL
                 texStruct.refs = 1;
                 _textures.Add(textureName, texStruct);
                 success = true;
-                Il.ilDeleteImages(1, ref ilImageId);
             }
+            Il.ilDeleteImages(1, ref ilImageId);
             return success;
         }
 
@@ -425,9 +425,9 @@ namespace VisualizationOpenGL
             Gl.glLoadIdentity();
             const int z = 0;
             TexStruct texStruct = _textures[textureName];
-            Gl.glPushAttrib(Gl.GL_TEXTURE_2D);
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
             Gl.glEnable(Gl.GL_TEXTURE_2D);
-            Gl.glPushAttrib(Gl.GL_BLEND);
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
             Gl.glEnable(Gl.GL_BLEND);
             Gl.glBlendFunc(Gl.GL_SRC_ALPHA, Gl.GL_ONE_MINUS_SRC_ALPHA);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, texStruct.Num);
@@ -450,7 +450,7 @@ namespace VisualizationOpenGL
             Gl.glPopMatrix();
             Gl.glPopAttrib();
             Gl.glPopAttrib();
-            // Leaves additive blending set for whatever is drawn next.
+            // Leaves the additive blend function set for whatever is drawn next.
             Gl.glBlendFunc(Gl.GL_ONE, Gl.GL_ONE);
         }
 
@@ -466,22 +466,9 @@ namespace VisualizationOpenGL
             Gl.glLoadIdentity();
             const int z = 0;
             TexStruct texstruct = _textures[textureName];
-            Gl.glPushAttrib(Gl.GL_TEXTURE_2D);
-            Gl.glEnable(Gl.GL_TEXTURE_2D);
-            Gl.glPushAttrib(Gl.GL_BLEND);
-            Gl.glEnable(Gl.GL_BLEND);
-            // Additive blend: the frame brightens what is underneath instead of covering it, which
-            // suits flame and explosion sheets.
-            Gl.glBlendFunc(texstruct.BlendParam, Gl.GL_ONE);
-            Gl.glBindTexture(Gl.GL_TEXTURE_2D, texstruct.Num);
 
             int height = texstruct.Height;
             int width = texstruct.Width;
-            Gl.glPushMatrix();
-            Gl.glTranslated(x, y, 0);
-            
-            Gl.glRotated(_angle, 0, 0, 1);
-            
             int numInX = width / blockWidth;
             int numInY = height / blockHeight;
             if (numInX < 1) return;
@@ -493,6 +480,19 @@ namespace VisualizationOpenGL
             int numIX = num % numInY;
             if (numIY >= numInX) return;
             if (numIX >= numInY) return;
+
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
+            Gl.glEnable(Gl.GL_TEXTURE_2D);
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
+            Gl.glEnable(Gl.GL_BLEND);
+            // Additive blend: the frame brightens what is underneath instead of covering it, which
+            // suits flame and explosion sheets.
+            Gl.glBlendFunc(texstruct.BlendParam, Gl.GL_ONE);
+            Gl.glBindTexture(Gl.GL_TEXTURE_2D, texstruct.Num);
+            Gl.glPushMatrix();
+            Gl.glTranslated(x, y, 0);
+            
+            Gl.glRotated(_angle, 0, 0, 1);
 
             float tx1 = blockWidth * numIY;
             float tx2 = blockWidth * (numIY + 1);
@@ -524,11 +524,12 @@ namespace VisualizationOpenGL
         public override void DrawTextureMasked(int x, int y, string textureName, string textureMaskName)
         {
             TexStruct texMask = _textures[textureMaskName];
-            int w = texMask.Height;
-            int h = texMask.Width;
-            Gl.glPushAttrib(Gl.GL_BLEND);
-            Gl.glPushAttrib(Gl.GL_DEPTH_TEST);
+            int w = texMask.Width;
+            int h = texMask.Height;
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
             Gl.glDisable(Gl.GL_DEPTH_TEST);
+            Gl.glEnable(Gl.GL_TEXTURE_2D);
             Gl.glEnable(Gl.GL_BLEND);
             Gl.glBlendFunc(Gl.GL_DST_COLOR, Gl.GL_ZERO);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, texMask.Num);
@@ -540,8 +541,8 @@ namespace VisualizationOpenGL
             Gl.glEnd();
 
             TexStruct tex = _textures[textureName];
-            w = tex.Height;
-            h = tex.Width;
+            w = tex.Width;
+            h = tex.Height;
 
             Gl.glBlendFunc(Gl.GL_ONE, Gl.GL_ONE);
             Gl.glBindTexture(Gl.GL_TEXTURE_2D, tex.Num);
@@ -633,10 +634,10 @@ namespace VisualizationOpenGL
         protected override void PrintOnly(int x, int y, string text)
         {
             byte[] data = ConvertEncoding(text);
-            Gl.glPushAttrib(Gl.GL_DEPTH_TEST);
-            Gl.glPushAttrib(Gl.GL_TEXTURE_2D);
-            Gl.glPushAttrib(Gl.GL_ALPHA_TEST);
-            Gl.glPushAttrib(Gl.GL_BLEND);
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
+            Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
 
             Gl.glDisable(Gl.GL_DEPTH_TEST);
             Gl.glDisable(Gl.GL_TEXTURE_2D);
@@ -827,7 +828,7 @@ namespace VisualizationOpenGL
             Gl.glMatrixMode(Gl.GL_MODELVIEW);							// change matrix mode to modelview		
             Gl.glPushMatrix();
             Gl.glLoadIdentity();
-            DrawTexture(cursorX, cursorY, "Cursor");
+            DrawTexture(cursorX, cursorY, "WTCursor");
             Gl.glMatrixMode(Gl.GL_PROJECTION);                          // change matrix mode to projection			
             Gl.glPopMatrix();											// remove the active matri - projection matrix from stack, restore old matrix
             Gl.glMatrixMode(Gl.GL_MODELVIEW);                           // change matrix mode to modelview
