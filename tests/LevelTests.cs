@@ -331,6 +331,32 @@ namespace Tests
         }
 
         [Fact]
+        public void CargoAndLogisticsMakeAVolleyOfFourInterceptors()
+        {
+            g.ToMenu();
+            g.Controller.StartEvent("WTUpgradeSet", this, WTUpgradesEventArgs.Get(EnumUpgrades.Cargo));
+            g.Controller.StartEvent("WTUpgradeSet", this, WTUpgradesEventArgs.Get(EnumUpgrades.Logistics));
+            g.Click(525, 215);
+            g.Click(600, 384);
+            g.Tick(15);
+            Assert.Equal(new[] { 100, 94 }, energy);
+            Assert.Equal(4, rockets.Count(r => r.isPlayerRocket));
+        }
+
+        [Fact]
+        public void RegenerationRestoresAHealthPointEachHalfSecondEvenWhenItsUpgradeComesAgain()
+        {
+            g.ToMenu();
+            g.Controller.StartEvent("WTUpgradeSet", this, WTUpgradesEventArgs.Get(EnumUpgrades.Regeneration));
+            g.Click(525, 215);
+            g.Controller.StartEvent("WTUpgradeSend", this, EventArgs.Empty);
+            Fly(Keys.D);
+            health.Clear();
+            g.Tick(100);
+            Assert.Equal(new[] { 86, 87, 88, 89 }, health);
+        }
+
+        [Fact]
         public void HudShowsLevelNameRunningTimeArcsAndUpgradeIcons()
         {
             g.ToMenu();

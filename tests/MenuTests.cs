@@ -27,6 +27,27 @@ namespace Tests
             h.Controller.StartEvent("WTScoreAdd", h, IntegerEventArgs.Send(score));
         }
 
+        /// <summary>
+        /// A description with a run of 50 characters and no space is cut at 40. The description is
+        /// put back, as a purchase writes the upgrades into Resources/.
+        /// </summary>
+        static void ShowsLongWordWrapped(GameHarness h, object info, string property)
+        {
+            var description = info.GetType().GetProperty(property);
+            object text = description.GetValue(info);
+            description.SetValue(info, new string('x', 50) + " end");
+            try
+            {
+                h.Tick();
+                Assert.True(h.Shows(new string('x', 40)));
+                Assert.True(h.Shows(" " + new string('x', 10) + " end"));
+            }
+            finally
+            {
+                description.SetValue(info, text);
+            }
+        }
+
         [Fact]
         public void SplashRunsUntilAnyKeyThenTheMenuStarts()
         {
@@ -71,6 +92,7 @@ namespace Tests
             Assert.True(h.Shows("денег : 800"));
             foreach (string name in Enum.GetNames(typeof(EnumUpgrades)))
                 Assert.True(h.Shows(name), name);
+            ShowsLongWordWrapped(h, WTModule.Upgrades[EnumUpgrades.Warheads1], "Description");
 
             // A click on the Kadmium row (300) buys it; a second click does not buy it again.
             Hold(h, Keys.LButton, 200, 130 + 32 * 5 + 16);
@@ -114,6 +136,7 @@ namespace Tests
             foreach (string name in new[] { "Первый полёт", "Переключатели", "Турели" })
                 Assert.True(h.Shows(name), name);
             Assert.True(h.Shows("print 350,608 1. Первый полёт"));
+            ShowsLongWordWrapped(h, WTModule.Maps[0], "MapDescription");
 
             // W and S wrap around the list.
             Hold(h, Keys.W, 900, 700);
@@ -180,6 +203,8 @@ namespace Tests
             foreach (string file in GameHarness.SaveFiles) File.Delete(file);
             h.Close();
             foreach (string file in GameHarness.SaveFiles) Assert.True(File.Exists(file), file);
+            // An XML declaration before the root, as editors write one, is read past.
+            foreach (string file in GameHarness.SaveFiles) File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" + File.ReadAllText(file));
 
             h = new GameHarness(keepSaves: true);
             h.ToMenu();

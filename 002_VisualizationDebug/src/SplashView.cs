@@ -54,6 +54,7 @@ namespace VisualizationDebug
                     }
                 }
             }
+            bmp.Dispose();
         }
 
         public  override void Init(TVisualizationProvider visualizationProvider)

@@ -121,7 +121,11 @@ namespace VisualizationDebug.WalkThrough
             }
             else
             {
-                if (oldmo != null) mo.Remove(oldmo);
+                if (oldmo != null)
+                {
+                    oldmo.Delete();
+                    mo.Remove(oldmo);
+                }
                 WTMapObject m;
                 switch (num)
                 {
@@ -315,8 +319,14 @@ namespace VisualizationDebug.WalkThrough
                 using (Stream s = File.OpenRead(fn))
                 {
                     AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
-                    mo = (List<WTMapObject>)bf.Deserialize(s);
-                    AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+                    try
+                    {
+                        mo = (List<WTMapObject>)bf.Deserialize(s);
+                    }
+                    finally
+                    {
+                        AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+                    }
                 }
             }
             else
@@ -327,8 +337,14 @@ namespace VisualizationDebug.WalkThrough
                 using (Stream s = File.OpenRead(fn))
                 {
                     AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
-                    mo = (List<WTMapObject>)bf.Deserialize(s);
-                    AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+                    try
+                    {
+                        mo = (List<WTMapObject>)bf.Deserialize(s);
+                    }
+                    finally
+                    {
+                        AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+                    }
                 }
             }
 

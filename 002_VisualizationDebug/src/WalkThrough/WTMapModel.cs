@@ -451,6 +451,7 @@ namespace VisualizationDebug.WalkThrough
             }
 
             bitmap.Save(_map.getFileName(Level) + ".png", ImageFormat.Png);
+            bitmap.Dispose();
         }
     #endregion
     }

@@ -292,14 +292,15 @@ namespace VisualizationDebug.WalkThrough
             foreach (string msg in msgs)
             {
                 string msg2 = msg;
-                // Same wrap rule as in the shop: cut at the last space within 40 characters, which
-                // throws if the first 40 characters have no space.
+                // Same wrap rule as in the shop: cut at the last space within 40 characters, or at
+                // 40 characters when they hold no space.
                 while(msg2.Length > 40)
                 {
                     string cut = msg2.Substring(0, 40);
-                    cut = cut.Substring(0, cut.LastIndexOf(" "));
+                    int space = cut.LastIndexOf(" ");
+                    if (space >= 0) cut = cut.Substring(0, space);
                     infoSt.Add(cut);
-                    msg2 = msg2.Substring(cut.Length+1);
+                    msg2 = msg2.Substring(space >= 0 ? cut.Length+1 : cut.Length);
                 }
                 infoSt.Add(msg2);
             }

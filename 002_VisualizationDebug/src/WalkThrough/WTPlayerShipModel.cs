@@ -524,7 +524,7 @@ namespace VisualizationDebug.WalkThrough
 
         /// <summary>
         /// Reschedules itself every 500 ms even while paused, so the chain keeps running once
-        /// started. A second Regeneration upgrade would start a second chain.
+        /// started. A second Regeneration upgrade starts no second chain.
         /// </summary>
         private void Regeneration(object sender, EventArgs e)
         {
@@ -548,7 +548,7 @@ namespace VisualizationDebug.WalkThrough
             switch (uea.Upgrade.UpgradeType)
             {
                 case EnumUpgrades.Regeneration:
-                    if (uea.Upgrade.IsSetted)
+                    if (uea.Upgrade.IsSetted && healthInc == 0)
                     {
                         healthInc = 1;
                         _controller.AddEventHandler(@"WTPlayerShipRegen", Regeneration);

@@ -550,6 +550,12 @@ namespace VisualizationDebug.WalkThrough
                     _controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds(130, "WTRocketAutoStart2", this, PolarPointEventArgs.Send(pointEventArgs.Radius, pointEventArgs.Angle - 0.10471976f)));
                     _controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds(60, "WTRocketAutoStart2", this, PolarPointEventArgs.Send(pointEventArgs.Radius, pointEventArgs.Angle + 0.10471976f)));
                     break;
+                case 4:
+                    _controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds(200, "WTRocketAutoStart2", this, PolarPointEventArgs.Send(pointEventArgs.Radius, pointEventArgs.Angle - 0.05235988f)));
+                    _controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds(150, "WTRocketAutoStart2", this, PolarPointEventArgs.Send(pointEventArgs.Radius, pointEventArgs.Angle + 0.05235988f)));
+                    _controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds(100, "WTRocketAutoStart2", this, PolarPointEventArgs.Send(pointEventArgs.Radius, pointEventArgs.Angle - 0.15707964f)));
+                    _controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds(60, "WTRocketAutoStart2", this, PolarPointEventArgs.Send(pointEventArgs.Radius, pointEventArgs.Angle + 0.15707964f)));
+                    break;
             }
 
             // звук запуска

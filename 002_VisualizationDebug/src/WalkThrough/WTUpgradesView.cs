@@ -296,16 +296,17 @@ namespace VisualizationDebug.WalkThrough
             foreach (string msg in msgs)
             {
                 string msg2 = msg;
-                // Wraps the description at the last space within 40 characters; a 40-character run
-                // with no space makes LastIndexOf return -1 and Substring throw.
+                // Wraps the description at the last space within 40 characters, or at 40
+                // characters when they hold no space.
                 while (msg2.Length > 40)
                 {
                     string cut = msg2.Substring(0, 40);
-                    cut = cut.Substring(0, cut.LastIndexOf(" "));
+                    int space = cut.LastIndexOf(" ");
+                    if (space >= 0) cut = cut.Substring(0, space);
                     infoSt.Add(cut);
                     // Skips the space that ended the cut line so the next line does not start with
                     // it.
-                    msg2 = msg2.Substring(cut.Length + 1);
+                    msg2 = msg2.Substring(space >= 0 ? cut.Length + 1 : cut.Length);
                 }
                 infoSt.Add(msg2);
             }

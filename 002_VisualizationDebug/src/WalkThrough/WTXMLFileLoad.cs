@@ -15,8 +15,8 @@ namespace VisualizationDebug.WalkThrough
         }
 
         /// <summary>
-        /// Reads nothing when the file is missing. Every child of the root's first child is passed
-        /// to the extractor, with comments skipped.
+        /// Reads nothing when the file is missing. Every child of the root element is passed to
+        /// the extractor, with comments skipped.
         /// </summary>
         public void Load()
         {
@@ -25,9 +25,8 @@ namespace VisualizationDebug.WalkThrough
                 XmlDocument doc = new XmlDocument();
                 doc.Load(FileName);
 
-                // Assumes the root element is the document's first child. A leading XML
-                // declaration would make this the declaration node instead.
-                var elements = doc.FirstChild;
+                // The root element, whatever declaration or comment comes before it.
+                XmlNode elements = doc.DocumentElement;
                 elements = elements.FirstChild;
 
                 for (var el = elements; el != null; el = el.NextSibling)

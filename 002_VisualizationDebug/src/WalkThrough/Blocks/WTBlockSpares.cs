@@ -62,7 +62,7 @@ namespace VisualizationDebug.WalkThrough.Blocks
         }
         void UnPause(object sender, EventArgs e)
         {
-            blocking = false;
+            if (sender == this) blocking = false;
         }
         bool blocking = false;
         public override bool GetCollision(int x, int y, int dX, int dY)
