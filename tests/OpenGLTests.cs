@@ -221,7 +221,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheWindowOfProgram001OpensWithItsViewFillingIt()
+        public void TheOpenGLProgramsWindowOpensWithItsViewFillingIt()
         {
             gl.Run(() =>
             {
