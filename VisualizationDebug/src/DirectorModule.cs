@@ -29,10 +29,9 @@ namespace VisualizationDebug
 		{
 			controller.AddEventHandler("SplashEnded", splashEnded);
 			controller.AddEventHandler("SplashStart", splashStart);
-			var si = StoredEventEventArgs.Stored("SplashStart", this, EventArgs.Empty);
 			// Splash start is stored in the controller's operative store for later dispatch rather
 			// than fired now.
-			controller.AddToOperativeStore("SplashStart", si);
+			controller.AddToOperativeStore("SplashStart", StoredEventEventArgs.Stored("SplashStart", this, EventArgs.Empty));
 		}
 
 		void splashStart(object sender, EventArgs e)

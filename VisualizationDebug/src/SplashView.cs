@@ -17,13 +17,13 @@ namespace VisualizationDebug
         TController _controller;
 
         private List<Point> imageOriginal = new List<Point>();
-        private List<int> imageMoved = new List<int>(); 
+        private List<int> startDelays = new List<int>(); 
 
         private int imgH;
         private int imgW;
 
         private int _counter = 0;
-        private int counter1 = 0;
+        private int _sweep = 0;
         private bool _runned = true;
 
         public SplashView(TController controler)
@@ -49,8 +49,7 @@ namespace VisualizationDebug
                         imageOriginal.Add(new Point(x, y));
                         // Start delay grows from top-left; e.g. x=2, y=1 with rnd 30 gives
                         // 20+30+10=60, and the jitter spans -20..49.
-                        int i = (x * 10) + (y * 30) + (rnd.Next(70) - 20);
-                        imageMoved.Add(i);
+                        startDelays.Add((x * 10) + (y * 30) + (rnd.Next(70) - 20));
                     }
                 }
             }
@@ -60,7 +59,7 @@ namespace VisualizationDebug
         public  override void Init(TVisualizationProvider visualizationProvider)
         {
             _counter = 0;
-            counter1 = 0;
+            _sweep = 0;
         }
 
         /// <summary>
@@ -87,42 +86,42 @@ namespace VisualizationDebug
             visualizationProvider.SetBackgroundColor(0, 0, 0, 255);
             visualizationProvider.Print(200, 700, "Нажмите кнопку Any Key или подождите 1000 секунд");
             // Each logo pixel becomes a 10-unit cell drawn 8 wide, leaving a 2-unit gap.
-            int klet = 10;
+            int cell = 10;
             visualizationProvider.SetColor(20, 20, 20, 255);
             foreach (var point in imageOriginal)
             {
-                visualizationProvider.Box(50 + (point.X * klet), 300 + (point.Y * klet), klet - 2, klet - 2);
+                visualizationProvider.Box(50 + (point.X * cell), 300 + (point.Y * cell), cell - 2, cell - 2);
             }
             visualizationProvider.SetColor(200, 200, 200, 255);
             // Sweep advances 7 per frame; a cell with delay 60 first appears on frame 9.
-            counter1 += 7;
+            _sweep += 7;
 
             int i = -1;
-            foreach (var t in imageMoved)
+            foreach (var delay in startDelays)
             {
                 i++;
-                // Within 600 of its start a cell fades from black to white (z=300 gives grey 127),
+                // Within 600 of its start a cell fades from black to white (age 300 gives grey 127),
                 // stays white, then turns red after 2000.
-                int z = counter1 - t;
-                if (z < 1) continue;
-                if (z > 2000)
+                int age = _sweep - delay;
+                if (age < 1) continue;
+                if (age > 2000)
                 {
                     visualizationProvider.SetColor(255, 0, 0, 255);
                 }
-                else if (z > 600)
+                else if (age > 600)
                 {
                     visualizationProvider.SetColor(255, 255, 255, 255);
                 }
                 else
                 {
-                    int iz = 255 * z / 600;
-                    visualizationProvider.SetColor(iz, iz, iz, 255);
+                    int grey = 255 * age / 600;
+                    visualizationProvider.SetColor(grey, grey, grey, 255);
                 }
 
-                // The moved list was filled in step with imageOriginal, so the same index picks
+                // The delay list was filled in step with imageOriginal, so the same index picks
                 // the pixel's position.
                 var point = imageOriginal[i];
-                visualizationProvider.Box(50 + (point.X * klet), 300 + (point.Y * klet), klet - 2, klet - 2);
+                visualizationProvider.Box(50 + (point.X * cell), 300 + (point.Y * cell), cell - 2, cell - 2);
             }
         }
     }

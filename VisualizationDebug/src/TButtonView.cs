@@ -73,9 +73,9 @@ namespace VisualizationDebug {
 		private void CursorMoved(object sender, PointEventArgs point) {
 			Point p = point.Pt;
 			// Strict comparisons: a cursor exactly on the border counts as outside.
-			bool mo = (X < p.X && p.X < X + Width) && (Y < p.Y && p.Y < Y + Height);
-			if (mo != _mouseOver) {
-				_mouseOver = mo;
+			bool over = (X < p.X && p.X < X + Width) && (Y < p.Y && p.Y < Y + Height);
+			if (over != _mouseOver) {
+				_mouseOver = over;
 			}
 		}
 		protected override void DrawObject(TVisualizationProvider visualizationProvider, TView view) {

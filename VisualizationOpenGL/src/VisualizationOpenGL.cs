@@ -41,7 +41,7 @@ namespace VisualizationOpenGL
         /// Current entry in the encoding cycle stepped by the "NextEncoding" event. Text output
         /// does not read it; it always converts through windows-1251.
         /// </summary>
-        EncodingInfo enc1 = Encoding.GetEncodings()[0];
+        EncodingInfo _encoding = Encoding.GetEncodings()[0];
         private int _angle = 0;
         /// <summary>
         /// Bookkeeping for one loaded texture. Num is the GL texture name; Width and Height are in
@@ -123,7 +123,7 @@ namespace VisualizationOpenGL
             LoadFont("Consolas", 16);
 
             _controller.AddEventHandler("setHeader", (sender, args) => SetHeader(sender, args as MessageEventArgs));
-            _controller.AddEventHandler("NextEncoding",nextEnc1);
+            _controller.AddEventHandler("NextEncoding",nextEncoding);
 
             LoadTexture("WTTexture", "Resources/defanceLabirinth.jpg");
             LoadTexture("WTUpgradesHUD", "Resources/upgradesHud.jpg");
@@ -184,7 +184,7 @@ namespace VisualizationOpenGL
             LoadTextureModify("clear","Resources/clear256x256.tga",new TPTRounded(),Color.Empty,Color.Empty);
         }
 
-        private void nextEnc1(object sender, EventArgs e)
+        private void nextEncoding(object sender, EventArgs e)
         {
 
             getNextEnc();
@@ -334,8 +334,7 @@ namespace VisualizationOpenGL
             bool success = false;
             Il.ilGenImages(1, out ilImageId);
             Il.ilBindImage(ilImageId);
-            string loadFileName = fileName;
-            if (Il.ilLoadImage(loadFileName))
+            if (Il.ilLoadImage(fileName))
             {
                 Il.ilSetAlpha(255);
                 int width = Il.ilGetInteger(Il.IL_IMAGE_WIDTH);
@@ -385,8 +384,7 @@ namespace VisualizationOpenGL
             bool success = false;
             Il.ilGenImages(1, out ilImageId);
             Il.ilBindImage(ilImageId);
-            string loadFileName = fileName;
-            if (Il.ilLoadImage(loadFileName))
+            if (Il.ilLoadImage(fileName))
             {
                 int width = Il.ilGetInteger(Il.IL_IMAGE_WIDTH);
                 int height = Il.ilGetInteger(Il.IL_IMAGE_HEIGHT);
@@ -476,10 +474,10 @@ namespace VisualizationOpenGL
             // Frames run down a column first, then move to the next column. For a 256x128 sheet of
             // 64x64 cells: numInX=4, numInY=2. Frame 5 gives column 2 and row 1, so the texture
             // coordinates are s 0.5-0.75 and t 0.5-1.0.
-            int numIY = num / numInY;
-            int numIX = num % numInY;
-            if (numIY >= numInX) return;
-            if (numIX >= numInY) return;
+            int column = num / numInY;
+            int row = num % numInY;
+            if (column >= numInX) return;
+            if (row >= numInY) return;
 
             Gl.glPushAttrib(Gl.GL_ENABLE_BIT);
             Gl.glEnable(Gl.GL_TEXTURE_2D);
@@ -494,10 +492,10 @@ namespace VisualizationOpenGL
             
             Gl.glRotated(_angle, 0, 0, 1);
 
-            float tx1 = blockWidth * numIY;
-            float tx2 = blockWidth * (numIY + 1);
-            float ty1 = blockHeight * numIX;
-            float ty2 = blockHeight * (numIX + 1);
+            float tx1 = blockWidth * column;
+            float tx2 = blockWidth * (column + 1);
+            float ty1 = blockHeight * row;
+            float ty2 = blockHeight * (row + 1);
 
             tx1 /= width;
             tx2 /= width;
@@ -573,10 +571,9 @@ namespace VisualizationOpenGL
         /// </summary>
         private int TextLength(byte[] text)
         {
-            float iWidth = 0.0f;
-            iWidth = text.Sum(с=>glyphMetrics[с].gmfCellIncX);
+            float width = text.Sum(b=>glyphMetrics[b].gmfCellIncX);
             
-            return (int)(iWidth * FontHeight + 0.5f);
+            return (int)(width * FontHeight + 0.5f);
         }
 
         public override int TextLength(string text)
@@ -594,8 +591,7 @@ namespace VisualizationOpenGL
             Encoding windows1251 = Encoding.GetEncoding("windows-1251");
             Encoding unicode = Encoding.Unicode;
             byte[] unicodeBytes = unicode.GetBytes(text);
-            byte[] win1251Bytes = Encoding.Convert(unicode, windows1251, unicodeBytes);
-            return win1251Bytes;
+            return Encoding.Convert(unicode, windows1251, unicodeBytes);
         }
 
         /// <summary>
@@ -611,11 +607,11 @@ namespace VisualizationOpenGL
             {       
                 if (wasOrig)       
                 {       
-                    enc1 = encoding;       
+                    _encoding = encoding;       
                     isFind = true;       
                     break;       
                 }       
-                if (encoding.Name == enc1.Name)       
+                if (encoding.Name == _encoding.Name)       
                 {       
                     wasOrig = true;       
                 }       
@@ -623,7 +619,7 @@ namespace VisualizationOpenGL
      
             if (!isFind && wasOrig)       
             {       
-                enc1 = Encoding.GetEncodings()[0];       
+                _encoding = Encoding.GetEncodings()[0];       
             }       
         }
 

@@ -92,9 +92,9 @@ namespace VisualizationDebug.WalkThrough
         /// </summary>
         protected override void DrawObject(TVisualizationProvider visualizationProvider, TView view)
         {
-            bR = Dec1(bR, 0);
-            bG = Dec1(bG, 0);
-            bB = Dec1(bB, 0);
+            bR = DecreaseClamped(bR, 0);
+            bG = DecreaseClamped(bG, 0);
+            bB = DecreaseClamped(bB, 0);
 
             visualizationProvider.SetBackgroundColor(bR, bG, bB, 255);
         }
@@ -102,7 +102,7 @@ namespace VisualizationDebug.WalkThrough
         /// <summary>
         /// Subtracts 2 and clamps at the limit, so a channel never goes below it.
         /// </summary>
-        private int Dec1(int value, int limit)
+        private int DecreaseClamped(int value, int limit)
         {
             value -= 2;
             if (value < limit)

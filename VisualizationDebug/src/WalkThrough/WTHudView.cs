@@ -55,7 +55,7 @@ namespace VisualizationDebug.WalkThrough
 		{
 			_controller = controller;
 			_controller.AddEventHandler("WTShipCollision", CollisionSet);
-			_controller.AddEventHandler("WTBeginLoop", WTPSSet);
+			_controller.AddEventHandler("WTBeginLoop", FPSSet);
 			// These handlers are lambdas, so they cannot be removed by delegate; ClearLinks drops
 			// the whole events instead.
 			_controller.AddEventHandler("WTBlockType", (o, args) => BlockType(o, args as MessageEventArgs));
@@ -85,7 +85,7 @@ namespace VisualizationDebug.WalkThrough
 			_controller.RemoveEventHandler("WTPlayerHealth", PlayerHealthEH);
 			_controller.RemoveEventHandler("WTPlayerEnergy", PlayerEnergyEH);
 			_controller.RemoveEventHandler("WTShipCollision", CollisionSet);
-			_controller.RemoveEventHandler("WTBeginLoop", WTPSSet);
+			_controller.RemoveEventHandler("WTBeginLoop", FPSSet);
 			_controller.RemoveEventHandler("Cursor", cursorEH);
 			// RemoveEvent clears these events for every subscriber, not just this view.
 			_controller.RemoveEvent("WTBlockType");
@@ -224,7 +224,7 @@ namespace VisualizationDebug.WalkThrough
 			BlockMSG = e.Message;
 		}
 
-		void WTPSSet(object sender, EventArgs e)
+		void FPSSet(object sender, EventArgs e)
 		{
 			FPSOld = FPS;
 			FPS = DateTime.Now;
@@ -280,16 +280,16 @@ namespace VisualizationDebug.WalkThrough
 				visualizationProvider.SetColor(255, 255, 255, 255 - Coll * 5);
 			}
 
-			string m1;
-			string s1;
-			string m2;
-			m1 = GetTimePart(mapTimer.Minutes);
-			s1 = GetTimePart(mapTimer.Seconds);
-			m2 = GetTimePart(mapTimer.Milliseconds / 10);
+			string minutesText;
+			string secondsText;
+			string hundredthsText;
+			minutesText = GetTimePart(mapTimer.Minutes);
+			secondsText = GetTimePart(mapTimer.Seconds);
+			hundredthsText = GetTimePart(mapTimer.Milliseconds / 10);
 			// Centring assumes 16-pixel-wide characters.
 			visualizationProvider.Print(centerX - levelName.Length * 16 / 2, 25, levelName);
 			visualizationProvider.SetColor(Color.OliveDrab);
-			string time = "Время " + m1 + ":" + s1 + " " + m2;
+			string time = "Время " + minutesText + ":" + secondsText + " " + hundredthsText;
 			visualizationProvider.Print(centerX - time.Length * 16 / 2, 40, time);
 
 			// Energy arc starts at 140 degrees and grows clockwise, health at 40 degrees and grows
@@ -307,23 +307,23 @@ namespace VisualizationDebug.WalkThrough
 		/// <summary>
 		/// Zero-pads to two digits; e.g. 5 becomes "05".
 		/// </summary>
-		private string GetTimePart(int m1)
+		private string GetTimePart(int value)
 		{
-			string m1c = m1.ToString();
-			if (m1c.Length < 2)
+			string text = value.ToString();
+			if (text.Length < 2)
 			{
-				m1c = "0" + m1c;
+				text = "0" + text;
 			}
-			return m1c;
+			return text;
 		}
 
 		void ShowUpgrade(TVisualizationProvider visualizationProvider, int x, int y, WTUpgradesHUDEventArgs uhea)
 		{
-			int flag = 0;
-			if (uhea.State == UpgradesState.InUse) { flag = 1; }
+			int inUse = 0;
+			if (uhea.State == UpgradesState.InUse) { inUse = 1; }
 			// Texture names are 1-based: upgrade value 0 uses "WTUPG1".
 			visualizationProvider.DrawTexture(x + 16, y + 16, "WTUPG" + ((int)uhea.UpgradeType + 1), 1f);
-			if (flag == 1) visualizationProvider.DrawTexture(x + 16, y + 16, "WTUPGdisabled", 1f);
+			if (inUse == 1) visualizationProvider.DrawTexture(x + 16, y + 16, "WTUPGdisabled", 1f);
 			else if (uhea.State == UpgradesState.None) visualizationProvider.DrawTexture(x + 16, y + 16, "WTUPGnone", 1f);
 			if (uhea.Time1 > 0)
 			{

@@ -56,17 +56,17 @@ namespace VisualizationDebug.WalkThrough
         {
             int width = 25;
             int height = 25;
-            for (int y = 0; y < width; y++)
+            for (int x = 0; x < width; x++)
             {
-                for (int x = 0; x < height; x++)
+                for (int y = 0; y < height; y++)
                 {
                     WTTypeBlocks tb = WTTypeBlocks.Decorative;
-                    if (y==0) tb = WTTypeBlocks.Wall;
                     if (x==0) tb = WTTypeBlocks.Wall;
-                    if (y==width-1) tb = WTTypeBlocks.Wall;
-                    if (x==height-1) tb = WTTypeBlocks.Wall;
+                    if (y==0) tb = WTTypeBlocks.Wall;
+                    if (x==width-1) tb = WTTypeBlocks.Wall;
+                    if (y==height-1) tb = WTTypeBlocks.Wall;
                     WTMapObject wto = new WTMapObject();
-                    wto.InitBase(_controller, y * 16, x * 16, tb);
+                    wto.InitBase(_controller, x * 16, y * 16, tb);
                     mo.Add(wto);
                 }
             }
@@ -103,7 +103,7 @@ namespace VisualizationDebug.WalkThrough
         }
 
 
-        public WTMapObject SetTile(int X, int Y, WTTypeBlocks num)
+        public WTMapObject SetTile(int X, int Y, WTTypeBlocks typeBlock)
         {
             WTMapObject oldmo = null;
 
@@ -115,7 +115,7 @@ namespace VisualizationDebug.WalkThrough
                     oldmo = m;
                 }
             }
-            if (oldmo != null && oldmo.typeBlock == num)
+            if (oldmo != null && oldmo.typeBlock == typeBlock)
             {
                 return oldmo;//уже установлен
             }
@@ -127,7 +127,7 @@ namespace VisualizationDebug.WalkThrough
                     mo.Remove(oldmo);
                 }
                 WTMapObject m;
-                switch (num)
+                switch (typeBlock)
                 {
                     case WTTypeBlocks.CheckPoint: m = new WTBlockCheckPoint(); break;
                     case WTTypeBlocks.Enemy: m = new WTBlockTurret(); break;
@@ -142,11 +142,11 @@ namespace VisualizationDebug.WalkThrough
                     case WTTypeBlocks.Teleport: m = new WTBlockTeleport(); break;
                     // WTBlock objects are stored with the Bullet type, so GetTile skips them and
                     // the ship's bullet branch handles them.
-                    case WTTypeBlocks.WTBlock: m = new WTBlockWTBlock(); num = WTTypeBlocks.Bullet; break;
+                    case WTTypeBlocks.WTBlock: m = new WTBlockWTBlock(); typeBlock = WTTypeBlocks.Bullet; break;
 
                     default: m = new WTMapObject(); break;
                 }
-                m.InitBase(_controller, X, Y, num);
+                m.InitBase(_controller, X, Y, typeBlock);
                 mo.Add(m);
                 return m;
             }
@@ -158,7 +158,7 @@ namespace VisualizationDebug.WalkThrough
         /// </summary>
         public WTMapObject GetTile(int X, int Y)
         {
-            WTMapObject oldmo = null;
+            WTMapObject found = null;
             foreach (WTMapObject m in mo)
             {
                 if ((m.mapCoordX == X) && (m.mapCoordY == Y))
@@ -166,11 +166,11 @@ namespace VisualizationDebug.WalkThrough
                     //пули не трогать
                     if (m.typeBlock == WTTypeBlocks.Bullet) continue;
                     //если нашли то запомнить
-                    oldmo = m;
+                    found = m;
                     break;
                 }
             }
-            return oldmo;
+            return found;
         }
 
         public void DelTile(int X, int Y)
@@ -314,8 +314,7 @@ namespace VisualizationDebug.WalkThrough
             if (File.Exists(fn))
             {
                 var bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
-                Binder b = new Binder();
-                bf.Binder = b;
+                bf.Binder = new Binder();
                 using (Stream s = File.OpenRead(fn))
                 {
                     AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
@@ -361,20 +360,19 @@ namespace VisualizationDebug.WalkThrough
         /// </summary>
         public System.Drawing.Point GetStartCoordinates()
         {
-            List<System.Drawing.Point> pLstOld = new List<System.Drawing.Point>();
+            List<System.Drawing.Point> startPoints = new List<System.Drawing.Point>();
 
             foreach (WTMapObject m in mo)
             {
                 if (m.typeBlock != WTTypeBlocks.Start) continue;
-                pLstOld.Add(new System.Drawing.Point(m.mapCoordX, m.mapCoordY));
+                startPoints.Add(new System.Drawing.Point(m.mapCoordX, m.mapCoordY));
             }
 
             System.Drawing.Point pRet = new System.Drawing.Point(0, 0);
-            if (pLstOld.Count > 0)
+            if (startPoints.Count > 0)
             {
                 Random random = new Random();
-                int num = random.Next(0, pLstOld.Count);
-                pRet = pLstOld[num];
+                pRet = startPoints[random.Next(0, startPoints.Count)];
             }
 
             return pRet;
@@ -395,17 +393,17 @@ namespace VisualizationDebug.WalkThrough
         /// </summary>
         public int GetSecretsCountAll()
         {
-            List<int> val = new List<int>();
+            List<int> secretIds = new List<int>();
 
             foreach (WTMapObject m in mo)
             {
-                WTBlockWTBlock mS = m as WTBlockWTBlock;
-                if (mS == null) continue;
-                int desID=mS.SecretID;
-                if (val.IndexOf(desID)<0) val.Add(desID);
+                WTBlockWTBlock secret = m as WTBlockWTBlock;
+                if (secret == null) continue;
+                int desID=secret.SecretID;
+                if (secretIds.IndexOf(desID)<0) secretIds.Add(desID);
             }
 
-            return val.Count;
+            return secretIds.Count;
         }
     }
 }

@@ -27,26 +27,26 @@ namespace VisualizationDebug.WalkThrough {
 		public System.TimeSpan MapTimeBest { get; protected set; }
 
 		public static WTMapInfo Full(string mapName, string description, int mapScore, System.TimeSpan mapTimeGold, System.TimeSpan mapTimeSylver, System.TimeSpan mapTimeBronze) {
-			WTMapInfo wTMapInfo = new WTMapInfo();
-			wTMapInfo.MapName = mapName;
-			wTMapInfo.MapDescription = description;
-			wTMapInfo.MapScore = mapScore;
-			wTMapInfo.MapTimeGold = mapTimeGold;
-			wTMapInfo.MapTimeSylver = mapTimeSylver;
-			wTMapInfo.MapTimeBronze = mapTimeBronze;
-			return wTMapInfo;
+			WTMapInfo mapInfo = new WTMapInfo();
+			mapInfo.MapName = mapName;
+			mapInfo.MapDescription = description;
+			mapInfo.MapScore = mapScore;
+			mapInfo.MapTimeGold = mapTimeGold;
+			mapInfo.MapTimeSylver = mapTimeSylver;
+			mapInfo.MapTimeBronze = mapTimeBronze;
+			return mapInfo;
 		}
 
 		/// <summary>
 		/// Same as Full, plus the medal scores and the file number.
 		/// </summary>
 		public static WTMapInfo Full2(string mapName, string description, int mapScore, System.TimeSpan mapTimeGold, System.TimeSpan mapTimeSylver, System.TimeSpan mapTimeBronze, int mapTimeGoldScore, int mapTimeSylverScore, int mapTimeBronzeScore, int fileNum) {
-			WTMapInfo wTMapInfo = Full(mapName, description, mapScore, mapTimeGold, mapTimeSylver, mapTimeBronze);
-			wTMapInfo.MapTimeGoldScore = mapTimeGoldScore;
-			wTMapInfo.MapTimeSylverScore = mapTimeSylverScore;
-			wTMapInfo.MapTimeBronzeScore = mapTimeBronzeScore;
-			wTMapInfo.FileNum = fileNum;
-			return wTMapInfo;
+			WTMapInfo mapInfo = Full(mapName, description, mapScore, mapTimeGold, mapTimeSylver, mapTimeBronze);
+			mapInfo.MapTimeGoldScore = mapTimeGoldScore;
+			mapInfo.MapTimeSylverScore = mapTimeSylverScore;
+			mapInfo.MapTimeBronzeScore = mapTimeBronzeScore;
+			mapInfo.FileNum = fileNum;
+			return mapInfo;
 		}
 
 		public void MapTimeBestSet(System.TimeSpan time) {
@@ -66,31 +66,31 @@ namespace VisualizationDebug.WalkThrough {
 		/// of direction, e.g. direction -1 on field 2 takes 5 s off the gold time. Any other field
 		/// is ignored.
 		/// </summary>
-		public void SetValue(int num, int direction) {
-			if (num != 0) {
-				System.TimeSpan timeSpan = System.TimeSpan.FromSeconds(direction * 5);
-				int num2 = direction * 100;
-				switch (num) {
+		public void SetValue(int field, int direction) {
+			if (field != 0) {
+				System.TimeSpan timeStep = System.TimeSpan.FromSeconds(direction * 5);
+				int scoreStep = direction * 100;
+				switch (field) {
 					case 1:
-						MapScore += num2;
+						MapScore += scoreStep;
 						break;
 					case 2:
-						MapTimeGold += timeSpan;
+						MapTimeGold += timeStep;
 						break;
 					case 3:
-						MapTimeGoldScore += num2;
+						MapTimeGoldScore += scoreStep;
 						break;
 					case 4:
-						MapTimeSylver += timeSpan;
+						MapTimeSylver += timeStep;
 						break;
 					case 5:
-						MapTimeSylverScore += num2;
+						MapTimeSylverScore += scoreStep;
 						break;
 					case 6:
-						MapTimeBronze += timeSpan;
+						MapTimeBronze += timeStep;
 						break;
 					case 7:
-						MapTimeBronzeScore += num2;
+						MapTimeBronzeScore += scoreStep;
 						break;
 				}
 			}

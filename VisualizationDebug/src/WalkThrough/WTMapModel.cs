@@ -321,24 +321,23 @@ namespace VisualizationDebug.WalkThrough
                 // Null from SetTile means nothing was placed, so there is nothing to set up.
                 if (mo == null) return;
 
-                int X = 0;
-                int Y = 0;
-                // Direction 0..3 maps to up, right, down, left; any other value leaves X and Y at
-                // 0.
-                if (Direction == 0) { X = 0; Y = -1; }
-                if (Direction == 1) { X = 1; Y = 0; }
-                if (Direction == 2) { X = 0; Y = +1; }
-                if (Direction == 3) { X = -1; Y = 0; }
+                int dirX = 0;
+                int dirY = 0;
+                // Direction 0..3 maps to up, right, down, left; any other value leaves dirX and
+                // dirY at 0.
+                if (Direction == 0) { dirX = 0; dirY = -1; }
+                if (Direction == 1) { dirX = 1; dirY = 0; }
+                if (Direction == 2) { dirX = 0; dirY = +1; }
+                if (Direction == 3) { dirX = -1; dirY = 0; }
 
                 //механические блоки
                 switch (typeBlock)
                 {
                     case WTTypeBlocks.CheckPoint: break;
                     case WTTypeBlocks.Enemy:
-                        WTBlockTurret btE = (WTBlockTurret)mo;
                         // The travel vector is a direction times 16 pixels times MaxMove; with
                         // MaxMove 4 and Direction 1 it is (64, 0).
-                        btE.Init(X * 16 * MaxMove, Y * 16 * MaxMove, codeNum, Seconds, 20);
+                        ((WTBlockTurret)mo).Init(dirX * 16 * MaxMove, dirY * 16 * MaxMove, codeNum, Seconds, 20);
                         // Each placed turret takes the current code and moves the counter on, and
                         // the editor is told the new value.
                         codeNum++;
@@ -346,38 +345,31 @@ namespace VisualizationDebug.WalkThrough
                         BlockPause = BlockPauseMax;
                         break;
                     case WTTypeBlocks.Flash:
-                        WTBlockFlash btF = (WTBlockFlash)mo;
-                        btF.Init(Seconds);
+                        ((WTBlockFlash)mo).Init(Seconds);
                         BlockPause = BlockPauseMax;
                         break;
                     case WTTypeBlocks.Moved:
-                        WTBlockMove btM = (WTBlockMove)mo;
-                        btM.Init(X * 16 * MaxMove, Y * 16 * MaxMove);
+                        ((WTBlockMove)mo).Init(dirX * 16 * MaxMove, dirY * 16 * MaxMove);
                         break;
                     case WTTypeBlocks.PushBlock: break;
                     case WTTypeBlocks.Spare:
-                        WTBlockSpares btS = (WTBlockSpares)mo;
-                        btS.Init();
+                        ((WTBlockSpares)mo).Init();
                         break;
                     case WTTypeBlocks.Finish: break;
                     case WTTypeBlocks.Start: break;
                     case WTTypeBlocks.SwitcherWall:
-                        WTBlockSwitchable btSw = (WTBlockSwitchable)mo;
                         // Even directions (up, down) give true here, odd ones give true for a
                         // Switcher.
-                        btSw.Init(codeNum, Direction % 2 == 0);
+                        ((WTBlockSwitchable)mo).Init(codeNum, Direction % 2 == 0);
                         break;
                     case WTTypeBlocks.Switcher:
-                        WTBlockSwitcher btSch = (WTBlockSwitcher)mo;
-                        btSch.Init(codeNum, Direction % 2 == 1);
+                        ((WTBlockSwitcher)mo).Init(codeNum, Direction % 2 == 1);
                         break;
                     case WTTypeBlocks.Teleport:
-                        WTBlockTeleport btT = (WTBlockTeleport)mo;
-                        btT.Init(codeNum, Direction % 2 == 0);
+                        ((WTBlockTeleport)mo).Init(codeNum, Direction % 2 == 0);
                         break;
                     case WTTypeBlocks.WTBlock:
-                        WTBlockWTBlock btWTBlock = (WTBlockWTBlock)mo;
-                        btWTBlock.Init(codeNum);
+                        ((WTBlockWTBlock)mo).Init(codeNum);
                         break;
                 }
 
@@ -400,28 +392,28 @@ namespace VisualizationDebug.WalkThrough
         /// </summary>
         void SaveAsPNG(object sender, EventArgs e)
         {
-            int cX = _map.mo[0].mapCoordX;
-            int cY = _map.mo[0].mapCoordY;
-            int cXX = _map.mo[0].mapCoordX;
-            int cYY = _map.mo[0].mapCoordY;
+            int minX = _map.mo[0].mapCoordX;
+            int minY = _map.mo[0].mapCoordY;
+            int maxX = _map.mo[0].mapCoordX;
+            int maxY = _map.mo[0].mapCoordY;
 
             //определение границ карты
             foreach (WTMapObject mo in _map.mo)
             {
-                if (cX > mo.mapCoordX) cX = mo.mapCoordX;
-                if (cY > mo.mapCoordY) cY = mo.mapCoordY;
-                if (cXX < mo.mapCoordX) cXX = mo.mapCoordX;
-                if (cYY < mo.mapCoordY) cYY = mo.mapCoordY;
+                if (minX > mo.mapCoordX) minX = mo.mapCoordX;
+                if (minY > mo.mapCoordY) minY = mo.mapCoordY;
+                if (maxX < mo.mapCoordX) maxX = mo.mapCoordX;
+                if (maxY < mo.mapCoordY) maxY = mo.mapCoordY;
             }
             // Bounds are converted to tile units; with x from 32 to 400 the image is 400/16 -
             // 32/16 + 1 = 24 pixels wide.
-            cX /= 16;
-            cY /= 16;
-            cXX /= 16;
-            cYY /= 16;
+            minX /= 16;
+            minY /= 16;
+            maxX /= 16;
+            maxY /= 16;
 
             //создаём картинку
-            Bitmap bitmap = new Bitmap(cXX - cX + 1, cYY - cY + 1, PixelFormat.Format32bppArgb);
+            Bitmap bitmap = new Bitmap(maxX - minX + 1, maxY - minY + 1, PixelFormat.Format32bppArgb);
             //фон
             for (int x = 0; x < bitmap.Width; x++)
             {
@@ -444,8 +436,8 @@ namespace VisualizationDebug.WalkThrough
                 //отображать можно не все
                 if (clr != Color.Empty)
                 {
-                    int x = mo.mapCoordX / 16 - cX;
-                    int y = mo.mapCoordY / 16 - cY;
+                    int x = mo.mapCoordX / 16 - minX;
+                    int y = mo.mapCoordY / 16 - minY;
                     bitmap.SetPixel(x, y, clr);
                 }
             }

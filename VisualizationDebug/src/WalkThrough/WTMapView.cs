@@ -28,7 +28,7 @@ namespace VisualizationDebug.WalkThrough
         TController _controller;
         bool EditMode;
         List<int> switchers = new List<int>();
-        bool pauseView;
+        bool paused;
         int restartedLevel = 0;
 
         bool linesShow = true;
@@ -36,7 +36,7 @@ namespace VisualizationDebug.WalkThrough
         {
             _controller = controller;
             EditMode = false;
-            pauseView = false;
+            paused = false;
             _controller.AddEventHandler("WTSynchronizeMap", SynchronizeMapEH);
             _controller.AddEventHandler("WTPlayerShipPos", PlayerShipPosEH);
             _controller.AddEventHandler("WTBlockPos", BlockPosEH);
@@ -87,12 +87,12 @@ namespace VisualizationDebug.WalkThrough
 
         void WTUnPaused(object sender, EventArgs e)
         {
-            pauseView = false;
+            paused = false;
         }
 
         void WTPaused(object sender, EventArgs e)
         {
-            pauseView = true;
+            paused = true;
         }
 
         void LevelFinishRestart(object sender, EventArgs e)
@@ -188,16 +188,16 @@ namespace VisualizationDebug.WalkThrough
         protected override void DrawObject(TVisualizationProvider visualizationProvider, TView view)
         {
             // Drawing stops during pause, which also freezes the notice countdowns.
-            if (pauseView) return;
+            if (paused) return;
             WTMapObject mo = mapArray.GetTile(blockposX * 16, blockposY * 16);
             string CodeNumBlock = "";
             if (mo != null)
             {
                 CodeNumBlock = mo.typeBlock.ToString();
-                string _t = mo.GetType().ToString();
+                string typeName = mo.GetType().ToString();
                 // Adds the short class name, including the leading dot, after the block type name.
                 // This result is never drawn.
-                CodeNumBlock += _t.Substring(_t.LastIndexOf("."));
+                CodeNumBlock += typeName.Substring(typeName.LastIndexOf("."));
             }
 
             // Коррекция относительно положения карты
@@ -282,9 +282,8 @@ namespace VisualizationDebug.WalkThrough
                     }
                     visualizationProvider.Print(450, 300 + i * 16, "Переключатель изменил своё состояние");
                 }
-                foreach (int __i in dels)
+                foreach (int i in dels)
                 {
-                    int i = __i;
                     switchers.Remove(i);
                 }
             }

@@ -204,7 +204,7 @@ namespace VisualizationDebug.WalkThrough
 
 		    // Becomes true after the first map with no best time, so only the first unplayed map
 		    // is white and later ones are darker.
-		    bool alreadyPlayed = false;
+		    bool unplayedShown = false;
 
 			foreach (WTMapInfo info in WTModule.Maps)
 			{
@@ -216,12 +216,12 @@ namespace VisualizationDebug.WalkThrough
                     visualizationProvider.SetColor(180, 180, 180, 255);
 			    }else
 			    {
-			        if (!alreadyPlayed)
+			        if (!unplayedShown)
 			        {
 			            visualizationProvider.SetColor(255, 255, 255, 255);
 			        }else
 			        visualizationProvider.SetColor(105, 105, 105, 255);
-			        alreadyPlayed = true;
+			        unplayedShown = true;
 			    }
                 visualizationProvider.Print(590, yN, info.MapName);
 
@@ -249,20 +249,20 @@ namespace VisualizationDebug.WalkThrough
 			    if (mapNum == (info.FileNum - 1))
 			    {
 			        visualizationProvider.Line(15, yN + 20, 990, yN + 20);
-			        int mv = 30;
-			        int lv = 20;
+			        int markX = 30;
+			        int markWidth = 20;
 			        switch (columnNum)
 			        {
-			            case 1: mv = 50; lv = 50; break;
-			            case 2: mv = 100; lv = 90; break;
-			            case 3: mv = 190; lv = 40; break;
-			            case 4: mv = 230; lv = 90; break;
-			            case 5: mv = 310; lv = 40; break;
-			            case 6: mv = 350; lv = 90; break;
-			            case 7: mv = 445; lv = 40; break;
+			            case 1: markX = 50; markWidth = 50; break;
+			            case 2: markX = 100; markWidth = 90; break;
+			            case 3: markX = 190; markWidth = 40; break;
+			            case 4: markX = 230; markWidth = 90; break;
+			            case 5: markX = 310; markWidth = 40; break;
+			            case 6: markX = 350; markWidth = 90; break;
+			            case 7: markX = 445; markWidth = 40; break;
 			        }
 			        visualizationProvider.SetColor(100, 255, 100, 255);
-			        visualizationProvider.Line(mv, yN + 17, mv + lv, yN + 17);
+			        visualizationProvider.Line(markX, yN + 17, markX + markWidth, yN + 17);
 			        visualizationProvider.SetColor(255, 255, 255, 255);
 			    }
                 visualizationProvider.SetColor(Color.White);
@@ -324,9 +324,9 @@ namespace VisualizationDebug.WalkThrough
             }
 
 
-			string help2 = "Помощь " + "WASD Enter(запуск выбранного уровня) Esc";
+			string help = "Помощь " + "WASD Enter(запуск выбранного уровня) Esc";
 			visualizationProvider.SetColor(Color.White);
-			visualizationProvider.Print(20, height - 20, help2);
+			visualizationProvider.Print(20, height - 20, help);
 		}
 
 		#endregion

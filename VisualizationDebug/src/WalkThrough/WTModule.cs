@@ -53,10 +53,9 @@ namespace VisualizationDebug.WalkThrough
 			selectedNum=iea.i; 		
 		}
 
-		private void SaveList(XmlDocument xdocs, XmlNode tmp1, Object obj)
+		private void SaveList(XmlDocument document, XmlNode node, Object obj)
 		{
-		    String obj2 = (String)obj;
-		    WTXMLFileSave.AddAttribute(xdocs, tmp1, "count", obj2);
+		    WTXMLFileSave.AddAttribute(document, node, "count", (String)obj);
 		}
 
 		public const String version="v1.3.11 от 2012.12.11";
@@ -201,24 +200,24 @@ namespace VisualizationDebug.WalkThrough
 		/// </summary>
 		private int getStartedLevelNum() 
 		{
-		    int x = -1;
+		    int levelNum = -1;
 		
 		    if (selectedNum != -1)
 		    {
-		        x = selectedNum;
+		        levelNum = selectedNum;
 		        selectedNum = -1;
-		        return x;
+		        return levelNum;
 		    }
 
 		    foreach (WTMapInfo wtMapInfo in Maps)
 		    {
-		        x++;
+		        levelNum++;
 		        
 		        if (wtMapInfo.MapTimeBest == TimeSpan.Zero)
 		            break;
 		    }
 
-		    return x;
+		    return levelNum;
 		}
 
 		void WTGameEnd(Object sender, EventArgs e)
@@ -359,13 +358,9 @@ namespace VisualizationDebug.WalkThrough
 		
 		void UpgradesSend(Object sender, EventArgs e)
 		{
-			WTUpgradesEventArgs tmpWTUpgradesEventArgs;
-			
 			foreach(KeyValuePair<EnumUpgrades, WTUpgradeInfo> kvp in Upgrades)
 			{
-				tmpWTUpgradesEventArgs=WTUpgradesEventArgs.Send(kvp.Value);
-				
-				_controller.StartEvent("WTUpgradeUpdate", this, tmpWTUpgradesEventArgs);
+				_controller.StartEvent("WTUpgradeUpdate", this, WTUpgradesEventArgs.Send(kvp.Value));
 			}
 		}
 		
@@ -425,45 +420,45 @@ namespace VisualizationDebug.WalkThrough
 		{
 		    // Throws KeyNotFoundException for a type that was not loaded. Each call flips the
 		    // gained state rather than setting it.
-		    WTUpgradeInfo tmpWTUpgradeInfo = Upgrades[wtUpgradesEventArgs.NeededType];
-			tmpWTUpgradeInfo.Gain(!tmpWTUpgradeInfo.IsSetted);
+		    WTUpgradeInfo upgradeInfo = Upgrades[wtUpgradesEventArgs.NeededType];
+			upgradeInfo.Gain(!upgradeInfo.IsSetted);
 			_controller.StartEvent("WTUpgradeUpdate", this, WTUpgradesEventArgs.Send(Upgrades[wtUpgradesEventArgs.NeededType]));
 		}
 
-		void LoadUpgrades(XmlNode root)
+		void LoadUpgrades(XmlNode node)
 		{
 		    EnumUpgrades enumUpgrades;
-		    if (Enum.TryParse(WTXMLFileLoad.GetAttributeValue(root, "upgradeType"), out enumUpgrades))
+		    if (Enum.TryParse(WTXMLFileLoad.GetAttributeValue(node, "upgradeType"), out enumUpgrades))
 		    {
-		        String textName = WTXMLFileLoad.GetAttributeValue(root, "name");
-		        String textDescription = WTXMLFileLoad.GetAttributeValue(root, "description");
-		        Int32 num1 = Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(root, "gainCost"));
-		        Int32 num2 = Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(root, "useCost1"));
-		        Int32 num3 = Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(root, "useCost2"));
+		        String textName = WTXMLFileLoad.GetAttributeValue(node, "name");
+		        String textDescription = WTXMLFileLoad.GetAttributeValue(node, "description");
+		        Int32 gainCost = Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(node, "gainCost"));
+		        Int32 useCost1 = Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(node, "useCost1"));
+		        Int32 useCost2 = Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(node, "useCost2"));
 
 				// A duplicate upgradeType in the file makes Dictionary.Add throw. Entries whose
 				// type does not parse are skipped.
-				Upgrades.Add(enumUpgrades, new WTUpgradeInfo(enumUpgrades, textName, textDescription, num1, num2, num3));
+				Upgrades.Add(enumUpgrades, new WTUpgradeInfo(enumUpgrades, textName, textDescription, gainCost, useCost1, useCost2));
 			}
 		}
 		
-		void LoadPlayer(XmlNode root)
+		void LoadPlayer(XmlNode node)
 		{
 			// Convert.ToInt32 gives 0 for a missing (null) attribute but throws on text that is
 			// not a number.
-			Exp=Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(root, "exp"));	
-			Score=Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(root, "score"));
-			Hash=WTXMLFileLoad.GetAttributeValue(root, "hash");
+			Exp=Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(node, "exp"));	
+			Score=Convert.ToInt32(WTXMLFileLoad.GetAttributeValue(node, "score"));
+			Hash=WTXMLFileLoad.GetAttributeValue(node, "hash");
 		}
 		
-		void LoadPlayerMaps(XmlNode root)
+		void LoadPlayerMaps(XmlNode node)
 		{
-		    string textName = WTXMLFileLoad.GetAttributeValue(root, "name");
+		    string textName = WTXMLFileLoad.GetAttributeValue(node, "name");
 		    TimeSpan timeSpan;
 
 		    // Entries with an unparsable time are ignored. Names not found among the loaded maps
 		    // are dropped, and only the first match is updated.
-		    if (!TimeSpan.TryParse(WTXMLFileLoad.GetAttributeValue(root, "time"), out timeSpan)) return;
+		    if (!TimeSpan.TryParse(WTXMLFileLoad.GetAttributeValue(node, "time"), out timeSpan)) return;
 
 		    foreach (WTMapInfo wtMapInfo in Maps)
 		    {
@@ -473,124 +468,122 @@ namespace VisualizationDebug.WalkThrough
 		    }
 		}
 		
-		void LoadPlayerUpgrades(XmlNode root)
+		void LoadPlayerUpgrades(XmlNode node)
 		{
-		    bool flag;
-		    if (!Boolean.TryParse(WTXMLFileLoad.GetAttributeValue(root, "gained"), out flag)) return;
-		    EnumUpgrades index;
-		    if (Enum.TryParse(WTXMLFileLoad.GetAttributeValue(root, "num"), out index))
-		        Upgrades[index].Gain(flag);
+		    bool gained;
+		    if (!Boolean.TryParse(WTXMLFileLoad.GetAttributeValue(node, "gained"), out gained)) return;
+		    EnumUpgrades upgradeType;
+		    if (Enum.TryParse(WTXMLFileLoad.GetAttributeValue(node, "num"), out upgradeType))
+		        Upgrades[upgradeType].Gain(gained);
 		}
 		
-		void SavePlayer(XmlDocument xdocs, XmlNode tmp1, Object obj)
+		void SavePlayer(XmlDocument document, XmlNode node, Object obj)
 		{
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "exp", Exp.ToString());
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "score", Score.ToString());
+			WTXMLFileSave.AddAttribute(document, node, "exp", Exp.ToString());
+			WTXMLFileSave.AddAttribute(document, node, "score", Score.ToString());
 			string hashStr1 = "";
 		    hashStr1=GetStringToHash();
 			// The hash is taken at save time from the current state and written out; the field is
 			// then cleared so the next load starts empty.
 			Hash=GetMd5Hash(hashStr1);
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "hash", Hash.ToString());
+			WTXMLFileSave.AddAttribute(document, node, "hash", Hash.ToString());
 			Hash="";
 		}
 		
-		void SavePlayerMaps(XmlDocument xdocs, XmlNode tmp1, Object obj)
+		void SavePlayerMaps(XmlDocument document, XmlNode node, Object obj)
 		{
 			WTMapInfo wtMapInfo=(WTMapInfo)obj;
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "name", wtMapInfo.MapName);
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "time", wtMapInfo.MapTimeBest.ToString());
+			WTXMLFileSave.AddAttribute(document, node, "name", wtMapInfo.MapName);
+			WTXMLFileSave.AddAttribute(document, node, "time", wtMapInfo.MapTimeBest.ToString());
 		}
 		
-		void SavePlayerUpgrade(XmlDocument xdocs, XmlNode tmp1, Object obj)
+		void SavePlayerUpgrade(XmlDocument document, XmlNode node, Object obj)
 		{
 			KeyValuePair<EnumUpgrades, WTUpgradeInfo> wtUpgradesInfo=(KeyValuePair<EnumUpgrades, WTUpgradeInfo>)obj;
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "num", wtUpgradesInfo.Key.ToString());
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "gained", wtUpgradesInfo.Value.IsSetted.ToString());
+			WTXMLFileSave.AddAttribute(document, node, "num", wtUpgradesInfo.Key.ToString());
+			WTXMLFileSave.AddAttribute(document, node, "gained", wtUpgradesInfo.Value.IsSetted.ToString());
 		}
 
-		void LoadMaps(XmlNode root)
+		void LoadMaps(XmlNode node)
 		{
-		    string textName = WTXMLFileLoad.GetAttributeValue(root, "name");
-		    string textDescription = WTXMLFileLoad.GetAttributeValue(root, "description");
-		    string textScore = WTXMLFileLoad.GetAttributeValue(root, "score");
-		    // This local hides the Score field, so the map's score never touches the player's
-		    // score.
-		    Int32 Score = Convert.ToInt32(textScore);
+		    string textName = WTXMLFileLoad.GetAttributeValue(node, "name");
+		    string textDescription = WTXMLFileLoad.GetAttributeValue(node, "description");
+		    string textScore = WTXMLFileLoad.GetAttributeValue(node, "score");
+		    Int32 mapScore = Convert.ToInt32(textScore);
 
 		    TimeSpan mapTimeGold;
-		    bool isOK = TimeSpan.TryParse(WTXMLFileLoad.GetAttributeValue(root, "mapTimeGold"), out mapTimeGold);
+		    bool isOK = TimeSpan.TryParse(WTXMLFileLoad.GetAttributeValue(node, "mapTimeGold"), out mapTimeGold);
 		    if (!isOK) mapTimeGold = TimeSpan.Zero;
 
 		    TimeSpan mapTimeSylver;
-		    isOK = TimeSpan.TryParse(WTXMLFileLoad.GetAttributeValue(root, "mapTimeSylver"), out mapTimeSylver);
+		    isOK = TimeSpan.TryParse(WTXMLFileLoad.GetAttributeValue(node, "mapTimeSylver"), out mapTimeSylver);
 		    if (!isOK) mapTimeSylver = TimeSpan.Zero;
 
 		    TimeSpan mapTimeBronze;
-		    isOK = TimeSpan.TryParse(WTXMLFileLoad.GetAttributeValue(root, "mapTimeBronze"), out mapTimeBronze);
+		    isOK = TimeSpan.TryParse(WTXMLFileLoad.GetAttributeValue(node, "mapTimeBronze"), out mapTimeBronze);
 		    if (!isOK) mapTimeBronze = TimeSpan.Zero;
 
 		    int mapTimeGoldScore;
-		    isOK = Int32.TryParse(WTXMLFileLoad.GetAttributeValue(root, "mapTimeGoldScore"), out mapTimeGoldScore);
+		    isOK = Int32.TryParse(WTXMLFileLoad.GetAttributeValue(node, "mapTimeGoldScore"), out mapTimeGoldScore);
 		    if (!isOK) mapTimeGoldScore = 0;
 		    int mapTimeSylverScore;
 
-		    isOK = Int32.TryParse(WTXMLFileLoad.GetAttributeValue(root, "mapTimeSylverScore"), out mapTimeSylverScore);
+		    isOK = Int32.TryParse(WTXMLFileLoad.GetAttributeValue(node, "mapTimeSylverScore"), out mapTimeSylverScore);
 		    if (!isOK) mapTimeSylverScore = 0;
 		    int mapTimeBronzeScore;
-		    isOK = Int32.TryParse(WTXMLFileLoad.GetAttributeValue(root, "mapTimeBronzeScore"), out mapTimeBronzeScore);
+		    isOK = Int32.TryParse(WTXMLFileLoad.GetAttributeValue(node, "mapTimeBronzeScore"), out mapTimeBronzeScore);
 		    if (!isOK) mapTimeBronzeScore = 0;
 
 		    int FileNum;
-		    isOK = Int32.TryParse(WTXMLFileLoad.GetAttributeValue(root, "fileNum"), out FileNum);
+		    isOK = Int32.TryParse(WTXMLFileLoad.GetAttributeValue(node, "fileNum"), out FileNum);
             // When fileNum is missing, the default is the 1-based position this map will take in
             // the list.
             if (isOK == false) FileNum = Maps.Count + 1;
             
 
-		    WTMapInfo wtMapInfo = WTMapInfo.Full2(textName, textDescription, Score, 
+		    WTMapInfo wtMapInfo = WTMapInfo.Full2(textName, textDescription, mapScore, 
 				mapTimeGold, mapTimeSylver, mapTimeBronze, 
 		        mapTimeGoldScore, mapTimeSylverScore, mapTimeBronzeScore, FileNum);
 			Maps.Add(wtMapInfo);
 		}
 		
-		void SaveUpgrade(XmlDocument xdocs, XmlNode tmp1, Object obj)
+		void SaveUpgrade(XmlDocument document, XmlNode node, Object obj)
 		{
-			KeyValuePair<EnumUpgrades, WTUpgradeInfo> wtUpgradeInfo = (KeyValuePair<EnumUpgrades, WTUpgradeInfo>)obj;
-			WTUpgradeInfo tmp2=wtUpgradeInfo.Value;
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "upgradeType", tmp2.UpgradeType.ToString());
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "name", (String)(tmp2.Name));
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "description", (String)(tmp2.Description));
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "gainCost", tmp2.GainCost.ToString()); 
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "useCost1", tmp2.UseCost1.ToString()); 
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "useCost2", tmp2.UseCost2.ToString()); 
+			KeyValuePair<EnumUpgrades, WTUpgradeInfo> entry = (KeyValuePair<EnumUpgrades, WTUpgradeInfo>)obj;
+			WTUpgradeInfo upgradeInfo=entry.Value;
+			WTXMLFileSave.AddAttribute(document, node, "upgradeType", upgradeInfo.UpgradeType.ToString());
+			WTXMLFileSave.AddAttribute(document, node, "name", upgradeInfo.Name);
+			WTXMLFileSave.AddAttribute(document, node, "description", upgradeInfo.Description);
+			WTXMLFileSave.AddAttribute(document, node, "gainCost", upgradeInfo.GainCost.ToString()); 
+			WTXMLFileSave.AddAttribute(document, node, "useCost1", upgradeInfo.UseCost1.ToString()); 
+			WTXMLFileSave.AddAttribute(document, node, "useCost2", upgradeInfo.UseCost2.ToString()); 
 		}
 		
-		void SaveMap(XmlDocument xdocs, XmlNode tmp1, Object obj)
+		void SaveMap(XmlDocument document, XmlNode node, Object obj)
 		{
 			WTMapInfo wtMapInfo=(WTMapInfo)obj;
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "name",
-				(String)(wtMapInfo.MapName)); 
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "description",
-				(String)(wtMapInfo.MapDescription)); 
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "score",
+			WTXMLFileSave.AddAttribute(document, node, "name",
+				wtMapInfo.MapName); 
+			WTXMLFileSave.AddAttribute(document, node, "description",
+				wtMapInfo.MapDescription); 
+			WTXMLFileSave.AddAttribute(document, node, "score",
 				wtMapInfo.MapScore.ToString()); 
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "fileNum",
+			WTXMLFileSave.AddAttribute(document, node, "fileNum",
 				wtMapInfo.FileNum.ToString()); 
 			
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "mapTimeGold", 
-				(String)(wtMapInfo.MapTimeGold.ToString())); 
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "mapTimeSylver",
-				(String)(wtMapInfo.MapTimeSylver.ToString())); 
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "mapTimeBronze", 
-				(String)(wtMapInfo.MapTimeBronze.ToString())); 
+			WTXMLFileSave.AddAttribute(document, node, "mapTimeGold", 
+				wtMapInfo.MapTimeGold.ToString()); 
+			WTXMLFileSave.AddAttribute(document, node, "mapTimeSylver",
+				wtMapInfo.MapTimeSylver.ToString()); 
+			WTXMLFileSave.AddAttribute(document, node, "mapTimeBronze", 
+				wtMapInfo.MapTimeBronze.ToString()); 
 			
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "mapTimeGoldScore", 
+			WTXMLFileSave.AddAttribute(document, node, "mapTimeGoldScore", 
 				wtMapInfo.MapTimeGoldScore.ToString()); 
 			
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "mapTimeSylverScore", 
+			WTXMLFileSave.AddAttribute(document, node, "mapTimeSylverScore", 
 				wtMapInfo.MapTimeSylverScore.ToString()); 
-			WTXMLFileSave.AddAttribute(xdocs, tmp1, "mapTimeBronzeScore", 
+			WTXMLFileSave.AddAttribute(document, node, "mapTimeBronzeScore", 
 				wtMapInfo.MapTimeBronzeScore.ToString()); 
 		}
 

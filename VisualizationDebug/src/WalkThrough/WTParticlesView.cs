@@ -57,14 +57,14 @@ namespace VisualizationDebug.WalkThrough
 		{
 			WTParticleViewEventArgs pvea = e as WTParticleViewEventArgs;
 			if (pvea == null) return;
-			bool was = false;
+			bool found = false;
 			foreach (WTParticleViewEventArgs start in particleStarts)
 			{
 				if (start.startX == pvea.startX
 					&& start.startY == pvea.startY)
 				{
 					start.TTL = pvea.TTL;
-					was = true;
+					found = true;
 					break;
 				}
 				int dx = start.startX - pvea.startX;
@@ -73,11 +73,11 @@ namespace VisualizationDebug.WalkThrough
 				if (dl < 5)
 				{
 					start.TTL = pvea.TTL;
-					was = true;
+					found = true;
 					break;
 				}
 			}
-			if (was) return;
+			if (found) return;
 			// The sound starts only for a genuinely new ignition point.
 			particleStarts.Add(pvea);
 			_controller.StartEvent("SoundStart", this,
@@ -99,9 +99,8 @@ namespace VisualizationDebug.WalkThrough
 		protected override void DrawObject(TVisualizationProvider visualizationProvider, TView view)
 		{
 			List<WTParticleViewEventArgs> removeList = new List<WTParticleViewEventArgs>();
-			foreach (var pvea in particleStarts)
+			foreach (var pea in particleStarts)
 			{
-				WTParticleViewEventArgs pea = pvea;
 				// TTL falls by 10 per frame, so a TTL of 60 lasts six frames.
 				pea.TTL -= 10;
 				// Removal is deferred to a second list because a List cannot be changed while
@@ -117,9 +116,8 @@ namespace VisualizationDebug.WalkThrough
 			}
 			foreach (var pvd in removeList2) particleDatas.Remove(pvd);  // удаление отгоревших частиц
 
-			foreach (var pvea in particleStarts) // создание новых частиц
+			foreach (var pea in particleStarts) // создание новых частиц
 			{
-				WTParticleViewEventArgs pea = pvea;
 				for (int i = 0; i < 10; i++)
 				{
 					// Random radius 0..69 and angle 0..359 scatter the particles around the

@@ -21,11 +21,11 @@ namespace VisualizationDebug.WalkThrough
         /// <summary>
         /// Backing field for uNum; zero means no number has been assigned yet.
         /// </summary>
-        int q;
+        int _uNum;
         public int uNum
         {
-            get { return q; }
-            private set { q = value; }
+            get { return _uNum; }
+            private set { _uNum = value; }
         }
 
         /// <summary>
@@ -49,73 +49,73 @@ namespace VisualizationDebug.WalkThrough
 
 
         ///текущий полярный радиус
-        float r;
+        float _polarRadius;
         public float PolarRadius
         {
-            get { return r; }
-            protected set { r = value; }
+            get { return _polarRadius; }
+            protected set { _polarRadius = value; }
         }
 
 
 
         ///текущий полярный угол
-        float s;
+        float _polarAngleRad;
         public float PolarAngleRad
         {
-            get { return s; }
-            protected set { s = value; }
+            get { return _polarAngleRad; }
+            protected set { _polarAngleRad = value; }
         }
 
 
 
-        float t;
+        float _rocketRadius;
         public float RocketRadius
         {
-            get { return t; }
-            protected set { t = value; }
+            get { return _rocketRadius; }
+            protected set { _rocketRadius = value; }
         }
 
-        bool u;
+        bool _isPlayerRocket;
         public bool isPlayerRocket
         {
-            get { return u; }
-            protected set { u = value; }
+            get { return _isPlayerRocket; }
+            protected set { _isPlayerRocket = value; }
         }
 
-        bool v;
+        bool _guided;
         public bool Guided
         {
-            get { return v; }
-            protected set { v = value; }
+            get { return _guided; }
+            protected set { _guided = value; }
         }
 
-        WTRocketStates w;
+        WTRocketStates _rocketState;
         public WTRocketStates RocketState
         {
-            get { return w; }
-            protected set { w = value; }
+            get { return _rocketState; }
+            protected set { _rocketState = value; }
         }
 
-        int z;
+        int _health;
         public int Health
         {
-            get { return z; }
-            protected set { z = value; }
+            get { return _health; }
+            protected set { _health = value; }
         }
 
 
-        int aa;
+        int _startPause;
         public int startPause
         {
-            get { return aa; }
-            protected set { aa = value; }
+            get { return _startPause; }
+            protected set { _startPause = value; }
         }
 
-        bool ab;
+        bool _targeted;
         public bool targeted
         {
-            get { return ab; }
-            protected set { ab = value; }
+            get { return _targeted; }
+            protected set { _targeted = value; }
         }
 
 
@@ -171,11 +171,11 @@ namespace VisualizationDebug.WalkThrough
         {
             if (PolarAngleRad < (-Math.PI))
             {
-                PolarAngleRad += (float)(2.0 * (float)Math.PI);
+                PolarAngleRad += (float)(2.0 * Math.PI);
             }
             if (PolarAngleRad > Math.PI)
             {
-                PolarAngleRad -= (float)(2.0 * (float)Math.PI);
+                PolarAngleRad -= (float)(2.0 * Math.PI);
             }
         }
 
@@ -184,7 +184,7 @@ namespace VisualizationDebug.WalkThrough
             
         }
 
-        public void MoveRelative(float x, float y)
+        public void MoveRelative(float angle, float radius)
         {
         }
 
@@ -279,14 +279,14 @@ namespace VisualizationDebug.WalkThrough
             bool intersect = false;
             if (RocketState == WTRocketStates.Fly)
             {
-                float x2 = playerRocket.PolarRadius;
-                float z2 = playerRocket.PolarAngleRad;
-                float rRadius2 = playerRocket.RocketRadius;
-                double rrr =
-                    Math.Sqrt(x2*x2 + PolarRadius*PolarRadius - 2*x2*PolarRadius*Math.Cos(z2 - PolarAngleRad));
+                float otherRadius = playerRocket.PolarRadius;
+                float otherAngle = playerRocket.PolarAngleRad;
+                float otherSize = playerRocket.RocketRadius;
+                double distance =
+                    Math.Sqrt(otherRadius*otherRadius + PolarRadius*PolarRadius - 2*otherRadius*PolarRadius*Math.Cos(otherAngle - PolarAngleRad));
                 // A 10-unit margin is added to both radii, e.g. sizes 10 and 10 hit at a distance
                 // under 30.
-                if (rrr < (rRadius2 + RocketRadius + 10))
+                if (distance < (otherSize + RocketRadius + 10))
                 {
                     intersect = true;
                     // The target loses health equal to the player rocket's health.

@@ -69,7 +69,7 @@ namespace VisualizationDebug.WalkThrough
             _controller.AddEventHandler("WTRocketStart", RocketStartEH);
             _controller.AddEventHandler("WTBeginLoop", RocketsMove);
 
-            _controller.AddEventHandler("WTUnPauseRocketStart", UnPauseRockerStart);
+            _controller.AddEventHandler("WTUnPauseRocketStart", UnPauseRocketStart);
 
             _controller.AddEventHandler("WTLevelFinishRestart", ResetRockets);
 
@@ -86,7 +86,7 @@ namespace VisualizationDebug.WalkThrough
             _controller.StartEvent("SoundLoad", this, SoundLinkEventArgs.Link("WTRocketStart", "Resources/rocketStart.wav"));
 
             // Base upgrade values: one manual rocket, no auto aim, health 150, sector 0.
-            Init1();
+            InitUpgrades();
         }
 
         override public void ClearLinks()
@@ -97,7 +97,7 @@ namespace VisualizationDebug.WalkThrough
             _controller.RemoveEventHandler("Keyboard", keyboardEH);
             _controller.RemoveEventHandler("WTRocketStart", RocketStartEH);
             _controller.RemoveEventHandler("WTBeginLoop", RocketsMove);
-            _controller.RemoveEventHandler("WTUnPauseRocketStart", UnPauseRockerStart);
+            _controller.RemoveEventHandler("WTUnPauseRocketStart", UnPauseRocketStart);
             _controller.RemoveEventHandler("WTLevelFinishRestart", ResetRockets);
 
             _controller.RemoveEventHandler("WTUpgradeUpdate", UpgradeUpdateEH);
@@ -254,7 +254,7 @@ namespace VisualizationDebug.WalkThrough
 
         }
 
-        private void Init1()
+        private void InitUpgrades()
         {
             countRockets = 1;
             countRocketsAuto = 0;
@@ -270,7 +270,7 @@ namespace VisualizationDebug.WalkThrough
             _rockets.Clear();
         }
 
-        private void UnPauseRockerStart(object sender, System.EventArgs e)
+        private void UnPauseRocketStart(object sender, System.EventArgs e)
         {
             pausedPlayerRocketStart = false;
         }
@@ -291,38 +291,34 @@ namespace VisualizationDebug.WalkThrough
 
             bool hasGarbage = false;
 
-            WTRocketModel rm1;
-
             foreach (WTRocketModel rm in _rockets)
             {
-                rm1 = rm;
-
                 // State before the move, to catch the exact tick an enemy rocket starts exploding.
-                WTRocketStates B = rm1.RocketState;
-                rm1.Move();
+                WTRocketStates stateBefore = rm.RocketState;
+                rm.Move();
 
                 // garbage
-                if (rm1.RocketState == WTRocketStates.Garbage)
+                if (rm.RocketState == WTRocketStates.Garbage)
                 {
                     hasGarbage = true;
                 }
 
                 // взрыв рядом
-                if (!rm1.isPlayerRocket)
+                if (!rm.isPlayerRocket)
                 {
-                    if (B != rm1.RocketState)
+                    if (stateBefore != rm.RocketState)
                     {
-                        if (rm1.RocketState == WTRocketStates.Explode)
+                        if (rm.RocketState == WTRocketStates.Explode)
                         {
                             // Only an explosion within radius 30 of the centre hurts the player;
                             // at radius 16 energyDown is 4, and a 100-health rocket costs 40.
-                            if (rm1.PolarRadius < 30f)
+                            if (rm.PolarRadius < 30f)
                             {
                                 // минус энергия
-                                int energyDown = (int)(20f - (rm1.PolarRadius - 10f)) / 3;
-                                _controller.StartEvent("WTPlayerEnergyChange", this, WTPlayerEnergyEventArgs.Damage(-rm1.Health * energyDown / 10));
+                                int energyDown = (int)(20f - (rm.PolarRadius - 10f)) / 3;
+                                _controller.StartEvent("WTPlayerEnergyChange", this, WTPlayerEnergyEventArgs.Damage(-rm.Health * energyDown / 10));
                                 // звук взрыва
-                                _controller.StartEvent("WTParticleStartAngle", this, PolarPointEventArgs.Send(rm1.PolarRadius, rm1.PolarAngleRad));
+                                _controller.StartEvent("WTParticleStartAngle", this, PolarPointEventArgs.Send(rm.PolarRadius, rm.PolarAngleRad));
                                 _controller.StartEvent("WTEnemyRocketBoom", this, EventArgs.Empty);
                             }
                         }
@@ -336,60 +332,51 @@ namespace VisualizationDebug.WalkThrough
                 // Garbage is gathered first and removed afterwards because a foreach list cannot
                 // change while it is being enumerated.
                 List<WTRocketModel> gs = new List<WTRocketModel>();
-                WTRocketModel rm;
-                foreach (WTRocketModel rm2 in _rockets)
+                foreach (WTRocketModel rm in _rockets)
                 {
-                    rm = rm2;
                     if (rm.RocketState == WTRocketStates.Garbage)
                         gs.Add(rm);
                 }
-                WTRocketModel g;
-                foreach (WTRocketModel rm2 in gs)
+                foreach (WTRocketModel g in gs)
                 {
-                    g = rm2;
                     _rockets.Remove(g);
                 }
             }
 
             // столкновения ракет
-            List<PolarPointEventArgs> playerRockets = new List<PolarPointEventArgs>();
-            WTRocketModel rm6;
-            foreach (WTRocketModel rm5 in _rockets)
+            List<PolarPointEventArgs> splinterPoints = new List<PolarPointEventArgs>();
+            foreach (WTRocketModel rocket in _rockets)
             {
-                rm6 = rm5;
-                if (rm6.isPlayerRocket)
+                if (rocket.isPlayerRocket)
                 {
-                    bool isCollisision = false;
-                    WTRocketModel rm7;
-                    foreach (WTRocketModel rm3 in _rockets)
+                    bool isCollision = false;
+                    foreach (WTRocketModel other in _rockets)
                     {
-                        rm7 = rm3;
-                        if (rm7.isPlayerRocket)
+                        if (other.isPlayerRocket)
                         {
                         }
                         else
                         {
                             // Already exploding enemy rockets no longer collide.
-                            if (rm7.RocketState == WTRocketStates.Explode)
+                            if (other.RocketState == WTRocketStates.Explode)
                             {
                                 continue;
                             }
-                            float radius = rm7.PolarRadius;
-                            float angle = rm7.PolarAngleRad;
-                            if (rm7.Intersect(rm6))
+                            float radius = other.PolarRadius;
+                            float angle = other.PolarAngleRad;
+                            if (other.Intersect(rocket))
                             {
-                                isCollisision = true;
+                                isCollision = true;
                                 _controller.StartEvent("WTParticleStartAngle", this, PolarPointEventArgs.Send(radius, angle));
 
                                 // из улучшения количества здоровья ракеты не создавать ракеты
-                                if (rm7.Health >= 150)
+                                if (other.Health >= 150)
                                 {
-                                    int x2 = rnd.Next(15);
-                                    if (x2 == 1)
+                                    if (rnd.Next(15) == 1)
                                     {
                                         int an = rnd.Next(11) - 5;
-                                        float a = rm7.PolarAngleRad + (float)(an * Math.PI / 180.0);
-                                        playerRockets.Add(PolarPointEventArgs.Send(rm7.PolarRadius, a));
+                                        float a = other.PolarAngleRad + (float)(an * Math.PI / 180.0);
+                                        splinterPoints.Add(PolarPointEventArgs.Send(other.PolarRadius, a));
                                     }
                                 }
                             }
@@ -397,19 +384,19 @@ namespace VisualizationDebug.WalkThrough
                     }
 
                     // удаление ракет при столкновении
-                    if (isCollisision)
+                    if (isCollision)
                     {
                         // One hit is enough to explode the player rocket, whatever its health.
-                        rm6.HealthExplode(rm6.Health / 2);
-                        rm6.ExplodeRocket();
-                        _controller.StartEvent("WTParticleStartAngle", this, PolarPointEventArgs.Send(rm6.PolarRadius, rm6.PolarAngleRad));
+                        rocket.HealthExplode(rocket.Health / 2);
+                        rocket.ExplodeRocket();
+                        _controller.StartEvent("WTParticleStartAngle", this, PolarPointEventArgs.Send(rocket.PolarRadius, rocket.PolarAngleRad));
                     }
                 }
             }
 
             // The new rockets are added only after both loops, since adding while enumerating
             // _rockets would throw.
-            foreach (PolarPointEventArgs ppe in playerRockets)
+            foreach (PolarPointEventArgs ppe in splinterPoints)
             {
                 RocketStarts(ppe.Radius, ppe.Angle, false, 100, true);
             }
@@ -432,11 +419,11 @@ namespace VisualizationDebug.WalkThrough
             int health = 100;
 
             // случайно большая и мегабольшая ракета
-            int num;
+            int roll;
             if (chanceBig > 0)
             {
-                num = rnd.Next(100);
-                if (num < chanceBig)
+                roll = rnd.Next(100);
+                if (roll < chanceBig)
                 {
                     // увеличенная ракета
                     health = 250;
@@ -445,8 +432,8 @@ namespace VisualizationDebug.WalkThrough
             // Mega is rolled after big and wins if both hit.
             if (chanceMega > 0)
             {
-                num = rnd.Next(100);
-                if (num < chanceMega)
+                roll = rnd.Next(100);
+                if (roll < chanceMega)
                 {
                     // увеличенная ракета
                     health = 1500;
@@ -504,18 +491,18 @@ namespace VisualizationDebug.WalkThrough
 
             // количество запускаемых ракет
             int count = countRockets;
-            int count2 = countRocketsAuto;
+            int autoCount = countRocketsAuto;
 
-            if (guidance && count2 > 0)
+            if (guidance && autoCount > 0)
             {
                 // At least one rocket always stays manual: with 3 rockets and 3 auto, only 2 go
                 // auto.
-                if (count <= count2)
-                    count2 = count - 1;
+                if (count <= autoCount)
+                    autoCount = count - 1;
 
-                if (count2 > 0)
+                if (autoCount > 0)
                 {
-                    for (int an = 0; an < count2; an++)
+                    for (int an = 0; an < autoCount; an++)
                     {
                         // Each auto rocket that finds a target takes one from the manual count.
                         if (RocketAutoStart(an + 1, pointEventArgs))
@@ -630,18 +617,16 @@ namespace VisualizationDebug.WalkThrough
             }
 
             // ракеты врагов в секторе
-            List<WTRocketModel> result2 = new List<WTRocketModel>();
-            WTRocketModel r;
-            foreach (WTRocketModel r2 in _rockets)
+            List<WTRocketModel> inSector = new List<WTRocketModel>();
+            foreach (WTRocketModel r in _rockets)
             {
-                r = r2;
                 if (angle2 <= r.PolarAngleRad && r.PolarAngleRad <= angle1)
                 {
-                    result2.Add(r);
+                    inSector.Add(r);
                 }
                 else if (angle11 <= r.PolarAngleRad && r.PolarAngleRad <= angle22)
                 {
-                    result2.Add(r);
+                    inSector.Add(r);
                 }
                 else
                 {
@@ -649,17 +634,16 @@ namespace VisualizationDebug.WalkThrough
                 }
             }
 
-            _controller.StartEvent("WTRocketRCount", this, IntegerEventArgs.Send(result2.Count));
+            _controller.StartEvent("WTRocketRCount", this, IntegerEventArgs.Send(inSector.Count));
 
             // ракета найдена
-            if (result2.Count > 0)
+            if (inSector.Count > 0)
             {
-                WTRocketModel result3 = null;
+                WTRocketModel nearest = null;
 
                 // самую близкую
-                foreach (WTRocketModel r2 in result2)
+                foreach (WTRocketModel r in inSector)
                 {
-                    r = r2;
                     // Guided rockets and player rockets are skipped so two auto rockets never
                     // chase the same target.
                     if (r.Guided)
@@ -672,21 +656,21 @@ namespace VisualizationDebug.WalkThrough
                         continue;
                     }
 
-                    if (result3 == null)
+                    if (nearest == null)
                     {
-                        result3 = r;
+                        nearest = r;
                     }
-                    else if (r.PolarRadius < result3.PolarRadius)
+                    else if (r.PolarRadius < nearest.PolarRadius)
                     {
-                        result3 = r;
+                        nearest = r;
                     }
                 }
 
-                if (result3 != null)
+                if (nearest != null)
                 {
-                    _controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds(30 + i * 30, "WTRocketAutoStart2", this, PolarPointEventArgs.Send(result3.PolarRadius, result3.PolarAngleRad)));
+                    _controller.AddToStore(this, StoredEventEventArgs.StoredMilliseconds(30 + i * 30, "WTRocketAutoStart2", this, PolarPointEventArgs.Send(nearest.PolarRadius, nearest.PolarAngleRad)));
 
-                    result3.Guide(true);
+                    nearest.Guide(true);
                     result = true;
                 }
             }
@@ -721,12 +705,12 @@ namespace VisualizationDebug.WalkThrough
 
             // Tables are indexed by level, so only levels 0 to 19 are valid; level 0 gives an
             // enemy launch every 135 ticks and level 19 every 120.
-            int[] sa = new int[] { 5, 10, 10, 20, 20, 30, 30, 30, 40, 40, 45, 45, 45, 30, 10, 40, 40, 40, 40, 20 };
-            int[] sa2 = new int[] { 0, 0, 10, 10, 10, 20, 20, 20, 20, 40, 40, 40, 40, 20, 10, 50, 50, 50, 50, 50 };
-            int[] sm = new int[] { 0, 0, 0, 0, 0, 1, 1, 2, 3, 3, 7, 7, 7, 10, 30, 10, 20, 20, 30, 50 };
-            freqRocketStart = 100 - sa[Level] + 40;
-            chanceBig = sa2[Level];
-            chanceMega = sm[Level];
+            int[] freqBonus = new int[] { 5, 10, 10, 20, 20, 30, 30, 30, 40, 40, 45, 45, 45, 30, 10, 40, 40, 40, 40, 20 };
+            int[] bigChances = new int[] { 0, 0, 10, 10, 10, 20, 20, 20, 20, 40, 40, 40, 40, 20, 10, 50, 50, 50, 50, 50 };
+            int[] megaChances = new int[] { 0, 0, 0, 0, 0, 1, 1, 2, 3, 3, 7, 7, 7, 10, 30, 10, 20, 20, 30, 50 };
+            freqRocketStart = 100 - freqBonus[Level] + 40;
+            chanceBig = bigChances[Level];
+            chanceMega = megaChances[Level];
         }
 
         /// <summary>

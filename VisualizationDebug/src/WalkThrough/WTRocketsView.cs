@@ -148,7 +148,6 @@ namespace VisualizationDebug.WalkThrough {
 			foreach (WTRocketModel rocket in this.Rockets) {
 				var rA = rocket.PolarAngleRad;
 				var rR = rocket.PolarRadius;
-				var rr = Convert.ToInt32(rocket.RocketRadius);
 
 				var rx = Convert.ToInt32((rR) * Math.Cos(rA));
 				var ry = Convert.ToInt32((rR) * Math.Sin(rA));

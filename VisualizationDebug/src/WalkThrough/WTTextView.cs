@@ -96,9 +96,8 @@ namespace VisualizationDebug.WalkThrough
             if (!showed) return;
             int x = 10;
             int y = 50;
-            foreach (WTTextViewLine __l in _lines)
+            foreach (WTTextViewLine line in _lines)
             {
-                WTTextViewLine line = __l;
                 visualizationProvider.SetColor(line.GetColor());
                 // Only a block's first line moves down and uses its own offset; continuations
                 // print at the provider's current position.
@@ -117,14 +116,12 @@ namespace VisualizationDebug.WalkThrough
             // Expired lines are collected first and removed afterwards, because removing from a
             // list during foreach throws.
             List<WTTextViewLine> delLines = new List<WTTextViewLine>();
-            foreach (WTTextViewLine __l in _lines)
+            foreach (WTTextViewLine line in _lines)
             {
-                WTTextViewLine line = __l;
                 if (line.TimeToView < 1) delLines.Add(line);
             }
-            foreach (WTTextViewLine __l in delLines)
+            foreach (WTTextViewLine line in delLines)
             {
-                WTTextViewLine line = __l;
                 _lines.Remove(line);
             }
 

@@ -14,8 +14,7 @@ namespace VisualizationDebug.WalkThrough
         public static WTTextViewEventArgs Send(Color color, string msg, int timeToView)
         {
             WTTextViewEventArgs e = new WTTextViewEventArgs();
-            WTTextViewLine line = new WTTextViewLine(color, msg, timeToView, false);
-            e.Line = line;
+            e.Line = new WTTextViewLine(color, msg, timeToView, false);
             return e;
         }
 
@@ -25,8 +24,7 @@ namespace VisualizationDebug.WalkThrough
 		public static WTTextViewEventArgs SendTo(Color color, string msg)
 		{
 			WTTextViewEventArgs e = new WTTextViewEventArgs();
-			WTTextViewLine line = new WTTextViewLine(color, msg, 0, false);
-			e.Line = line;
+			e.Line = new WTTextViewLine(color, msg, 0, false);
 			return e;
 		}
 

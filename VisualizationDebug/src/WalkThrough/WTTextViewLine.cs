@@ -49,7 +49,7 @@ namespace VisualizationDebug.WalkThrough {
 		}
 
 		private void DecreaseTimeToView() {
-			_ = TimeToView--;
+			TimeToView--;
 			if (TimeToView < 100) {
 				Alpha = 0;
 				if (TimeToView >= 0) {

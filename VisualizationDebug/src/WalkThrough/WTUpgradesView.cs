@@ -79,14 +79,14 @@ namespace VisualizationDebug.WalkThrough
             // The rectangle height grows with the number of upgrades, so the row index stays below
             // WTModule.Upgrades.Count here.
             bool isOverRect = (0 < p.X && p.X < 400 && 130 < p.Y && p.Y < 130 + 32 * WTModule.Upgrades.Count);
-            int val = -1;
+            int row = -1;
             if (isOverRect)
             {
-                val = (p.Y - 130) / 32;
-                if (val > (WTModule.Upgrades.Count + 1)) { val = -1; }
+                row = (p.Y - 130) / 32;
+                if (row > (WTModule.Upgrades.Count + 1)) { row = -1; }
             }
             // Outside the rectangle the selection is left unchanged rather than cleared.
-            if (val > -1) upgradeNum = (EnumUpgrades) val;
+            if (row > -1) upgradeNum = (EnumUpgrades) row;
         }
 
         void OnKeyboard(object o, EventArgs args)
@@ -246,11 +246,11 @@ namespace VisualizationDebug.WalkThrough
                 int upgCost = info.Value.GainCost;
                 // An upgrade is drawn white only if it is affordable and not owned; otherwise its
                 // text is gray.
-                bool caneNew = true;
-                if (upgCost > money) caneNew = false;
-                if (info.Value.IsSetted) caneNew = false;
+                bool canBuy = true;
+                if (upgCost > money) canBuy = false;
+                if (info.Value.IsSetted) canBuy = false;
 
-                if (caneNew)
+                if (canBuy)
                     visualizationProvider.SetColor(Color.White);
                 else
                     visualizationProvider.SetColor(Color.Gray);

@@ -16,10 +16,11 @@ namespace VisualizationDebug.WalkThrough
         private TController _controller;
         private TButtonLineView btnOk;
         /// <summary>
-        /// Animation counters: c1 counts frames and c2 selects the fire texture from 1 to 8.
+        /// Animation counters: frameCounter counts frames and fireFrame selects the fire texture from
+        /// 1 to 8.
         /// </summary>
-        private int c1 = 0;
-        private int c2 = 1;
+        private int frameCounter = 0;
+        private int fireFrame = 1;
 
         public WTVictoryView(TController controller)
             : base(controller)
@@ -96,15 +97,15 @@ namespace VisualizationDebug.WalkThrough
 
         protected override void DrawObject(TVisualizationProvider visualizationProvider, Base.View.TView view)
         {
-            c1++;
+            frameCounter++;
             // The texture advances every 6 frames. Eight frames loop over about 48 draws.
-            if (c1 > 5)
+            if (frameCounter > 5)
             {
-                c1 = 0;
-                c2++;
-                if (c2 > 8) c2 = 1;
+                frameCounter = 0;
+                fireFrame++;
+                if (fireFrame > 8) fireFrame = 1;
             }
-            visualizationProvider.DrawTexture(150, 450, "WTFire" + c2);
+            visualizationProvider.DrawTexture(150, 450, "WTFire" + fireFrame);
 
             visualizationProvider.SetColor(Color.White);
             visualizationProvider.DrawTexture(visualizationProvider.CanvasWidth / 2, visualizationProvider.CanvasHeight / 2,
@@ -125,8 +126,8 @@ namespace VisualizationDebug.WalkThrough
 
             visualizationProvider.Print(250, 270, "Добавка за прохождение уровня " + ea.LevelScore);
 
-            if (ea.scores2 > 0)
-                visualizationProvider.Print(250, 290, "Заработано меценатских очков " + ea.scores2);
+            if (ea.PatronScore > 0)
+                visualizationProvider.Print(250, 290, "Заработано меценатских очков " + ea.PatronScore);
 
             // The message can be null on an args object that is still at its default, so it falls
             // back to an empty string.
@@ -135,7 +136,7 @@ namespace VisualizationDebug.WalkThrough
 
             
             visualizationProvider.SetColor(Color.Snow);
-            visualizationProvider.Print(250, 370, "Общая сумма полученных очков за прохождение уровня " + ea.scores);
+            visualizationProvider.Print(250, 370, "Общая сумма полученных очков за прохождение уровня " + ea.TotalScore);
 
 
             if (ea.FullEnding)

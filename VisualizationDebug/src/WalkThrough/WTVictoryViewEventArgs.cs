@@ -14,8 +14,8 @@ namespace VisualizationDebug.WalkThrough
         public int CountShots { get; set; }
         public int SparesAll { get; set; }
         public int SparesGet { get; set; }
-        public int scores { get; set; }
-        public int scores2 { get; set; }
+        public int TotalScore { get; set; }
+        public int PatronScore { get; set; }
         public int CountWallCrashes { get; set; }
         public int LevelNum { get; set; }
         public int LevelScore { get; set; }
@@ -36,8 +36,8 @@ namespace VisualizationDebug.WalkThrough
             ret.CountShots = 0;
             ret.SparesAll = 0;
             ret.SparesGet = 0;
-            ret.scores = 0;
-            ret.scores2 = 0;
+            ret.TotalScore = 0;
+            ret.PatronScore = 0;
             ret.CountWallCrashes = 0;
             ret.LevelNum = 0;
             ret.LevelScore = 0;

@@ -26,10 +26,7 @@ namespace VisualizationDebug.WalkThrough
                 doc.Load(FileName);
 
                 // The root element, whatever declaration or comment comes before it.
-                XmlNode elements = doc.DocumentElement;
-                elements = elements.FirstChild;
-
-                for (var el = elements; el != null; el = el.NextSibling)
+                for (var el = doc.DocumentElement.FirstChild; el != null; el = el.NextSibling)
                 {
                     if (el.NodeType == XmlNodeType.Comment) continue;
                     _extract(el);
@@ -37,14 +34,14 @@ namespace VisualizationDebug.WalkThrough
             }
         }
 
-        public static string GetAttributeValue(XmlNode root, string attribute)
+        public static string GetAttributeValue(XmlNode node, string attribute)
         {
             // Returns an empty string, never null, when the node has no attributes or lacks the
             // named one.
             var res = "";
-            if (root.Attributes != null)
+            if (node.Attributes != null)
             {
-                var xmlAttribute = root.Attributes.GetNamedItem(attribute);
+                var xmlAttribute = node.Attributes.GetNamedItem(attribute);
                 if (xmlAttribute != null) res = xmlAttribute.Value;
             }
             return res;

@@ -5,30 +5,30 @@ namespace VisualizationDebug.WalkThrough {
 	/// </summary>
 	internal class WTXMLFileSave {
 		private ExtractForSave _extract;
-		private System.Collections.IEnumerable Array;
+		private System.Collections.IEnumerable Items;
 		public string FileName { get; protected set; }
 
 		public string RootNodeName { get; protected set; }
 
 		public string ChildNodeName { get; protected set; }
 
-		public WTXMLFileSave(string fileName, string rootNodeName, string childNodeName, ExtractForSave extract, System.Collections.IEnumerable array) {
+		public WTXMLFileSave(string fileName, string rootNodeName, string childNodeName, ExtractForSave extract, System.Collections.IEnumerable items) {
 			FileName = fileName;
 			_extract = extract;
-			Array = array;
+			Items = items;
 			RootNodeName = rootNodeName;
 			ChildNodeName = childNodeName;
 		}
 
 		public void Save() {
 			System.Xml.XmlDocument xmlDocument = new System.Xml.XmlDocument();
-			System.Xml.XmlNode xmlNode = xmlDocument.CreateElement(RootNodeName, "");
-			xmlDocument.AppendChild(xmlNode);
+			System.Xml.XmlNode rootNode = xmlDocument.CreateElement(RootNodeName, "");
+			xmlDocument.AppendChild(rootNode);
 			System.Xml.XmlNode documentElement = xmlDocument.DocumentElement;
-			foreach (object item in Array) {
-				System.Xml.XmlNode xmlNode2 = xmlDocument.CreateElement(ChildNodeName);
-				_extract(xmlDocument, xmlNode2, item);
-				documentElement.AppendChild(xmlNode2);
+			foreach (object item in Items) {
+				System.Xml.XmlNode childNode = xmlDocument.CreateElement(ChildNodeName);
+				_extract(xmlDocument, childNode, item);
+				documentElement.AppendChild(childNode);
 			}
 			// A failed write is swallowed, so the caller gets no sign that the file was not saved.
 			try {
@@ -38,10 +38,10 @@ namespace VisualizationDebug.WalkThrough {
 			}
 		}
 
-		public static void AddAttribute(System.Xml.XmlDocument xDocS, System.Xml.XmlNode settingRow, string attributeName, string attributeValue) {
-			System.Xml.XmlAttribute xmlAttribute = xDocS.CreateAttribute(attributeName);
+		public static void AddAttribute(System.Xml.XmlDocument document, System.Xml.XmlNode node, string attributeName, string attributeValue) {
+			System.Xml.XmlAttribute xmlAttribute = document.CreateAttribute(attributeName);
 			xmlAttribute.Value = attributeValue;
-			_ = settingRow.Attributes.Append(xmlAttribute);
+			node.Attributes.Append(xmlAttribute);
 		}
 	}
 }

@@ -31,53 +31,53 @@ namespace VisualizationDebug.WalkThrough.Blocks
 			pause = !pause;
 			if (pause) return;
 			offsetX += dx;
-			// The direction flips only after overshooting, and dCorrection2 then clamps back into
+			// The direction flips only after overshooting, and ClampOffset then clamps back into
 			// range, so the block rests one step on each end.
-			dx = dCorrection(0, offsetX, offsetXFull, dx);
-			offsetX = dCorrection2(0, offsetX, offsetXFull);
+			dx = BounceDirection(0, offsetX, offsetXFull, dx);
+			offsetX = ClampOffset(0, offsetX, offsetXFull);
 			offsetY += dy;
-			dy = dCorrection(0, offsetY, offsetYFull, dy);
-			offsetY = dCorrection2(0, offsetY, offsetYFull);
+			dy = BounceDirection(0, offsetY, offsetYFull, dy);
+			offsetY = ClampOffset(0, offsetY, offsetYFull);
 		}
 
-		private int dCorrection2(int offsetMin, int offsetCurrent, int offsetMax)
+		private int ClampOffset(int offsetMin, int offsetCurrent, int offsetMax)
 		{
-			int p = offsetCurrent;
+			int result = offsetCurrent;
 			// Min/Max allows a negative full offset, moving the block the other way.
 			int min = Math.Min(offsetMin, offsetMax);
 			int max = Math.Max(offsetMin, offsetMax);
 			if (offsetCurrent < min)
 			{
-				p = min;
+				result = min;
 			}
 			if (max < offsetCurrent)
 			{
-				p = max;
+				result = max;
 			}
-			return p;
+			return result;
 		}
 
-		private int dCorrection(int offsetMin, int offsetCurrent, int offsetMax, int dxy)
+		private int BounceDirection(int offsetMin, int offsetCurrent, int offsetMax, int dxy)
 		{
 			if (dxy == 0) return dxy;
-			int p = dxy;
+			int result = dxy;
 			int min = Math.Min(offsetMin, offsetMax);
 			int max = Math.Max(offsetMin, offsetMax);
 			if (dxy < 0)
 			{
 				if (offsetCurrent < min)
 				{
-					p = -dxy;
+					result = -dxy;
 				}
 			}
 			else
 			{
 				if (max < offsetCurrent)
 				{
-					p = -dxy;
+					result = -dxy;
 				}
 			}
-			return p;
+			return result;
 		}
 
 		public override void Reset(TController controller, bool global)

@@ -25,11 +25,11 @@ namespace VisualizationDebug.WalkThrough.Blocks
             {
                 // пиксели на которые сдвигаем корабль
                 double pixels = (60 - length) / 60.0;
-                int x2 = (int)(pixels * dx / 2);
-                int y2 = (int)(pixels * dy / 2);
+                int pushX = (int)(pixels * dx / 2);
+                int pushY = (int)(pixels * dy / 2);
 
                 // сдвиг корабля
-                _controller.StartEvent("WTPlayerShipPush", this, PointEventArgs.Set(x2, y2));
+                _controller.StartEvent("WTPlayerShipPush", this, PointEventArgs.Set(pushX, pushY));
             }
 
             return false;

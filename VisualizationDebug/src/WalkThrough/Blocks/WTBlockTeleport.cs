@@ -54,8 +54,8 @@ namespace VisualizationDebug.WalkThrough.Blocks
             if (!IsStart) return false;
             int dx = x - mapCoordX;
             int dy = y - mapCoordY;
-            double dz = Math.Sqrt(dx*dx + dy*dy);
-            if (dz < 20)
+            double distance = Math.Sqrt(dx*dx + dy*dy);
+            if (distance < 20)
             {
                 // Sends the start position so the destination can work out the offset to move by.
                 _controller.StartEvent("WTBlockTeleport" + CodeNum, this, PointEventArgs.Set(mapCoordX, mapCoordY));

@@ -60,13 +60,13 @@ namespace VisualizationDebug.WalkThrough.Blocks
             pause = true;
             _controller.AddToStore(this, StoredEventEventArgs.StoredSeconds(1, "WTShootUnPause" + CodeNum, this, EventArgs.Empty));
 			_controller.AddToStore(this, StoredEventEventArgs.StoredSeconds(secs, "WTShoot" + CodeNum, this, EventArgs.Empty));
-			Shoot1(1,0);
-			Shoot1(-1,0);
-			Shoot1(0,1);
-			Shoot1(0,-1);
+			ShootBullet(1,0);
+			ShootBullet(-1,0);
+			ShootBullet(0,1);
+			ShootBullet(0,-1);
 		}
 		
-		void Shoot1(Int32 directionX, Int32 directionY)
+		void ShootBullet(Int32 directionX, Int32 directionY)
 		{
 			WTBlockShoot wtBlockBullet=new WTBlockShoot();
 			// Bullets start at the turret's current position, including its movement offset.

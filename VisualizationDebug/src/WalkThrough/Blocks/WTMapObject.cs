@@ -34,7 +34,7 @@ namespace VisualizationDebug.WalkThrough.Blocks
 		/// </summary>
 		public virtual bool GetCollision(int x, int y, int dX, int dY)
 		{
-			bool p = false;
+			bool hit = false;
 			int x1 = 0;
 			int x2 = 0;
 			int y1 = 0;
@@ -67,7 +67,7 @@ namespace VisualizationDebug.WalkThrough.Blocks
 				if (
 					y - 8 - 2 < mapCoordY + offsetY &&
 					mapCoordY + offsetY < y + 8 + 2)
-					p = true;
+					hit = true;
 			}
 			if (
 				y - 8 - 2 + y1 < mapCoordY + offsetY &&
@@ -76,9 +76,9 @@ namespace VisualizationDebug.WalkThrough.Blocks
 				if (
 					x - 16 + 4 < mapCoordX + offsetX &&
 					mapCoordX + offsetX < x + 32 - 4)
-					p = true;
+					hit = true;
 			}
-			return p;
+			return hit;
 		}
 		public virtual void work()
 		{

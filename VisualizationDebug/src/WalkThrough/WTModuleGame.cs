@@ -43,7 +43,7 @@ namespace VisualizationDebug.WalkThrough
 
         public WTModuleGame()
         {
-            ModuleType = default(TModuleTypes);
+            ModuleType = TModuleTypes.Common;
         }
 
         protected override void SetUpView(Base.View.TView view, Base.Controller.TController controller)
@@ -212,23 +212,23 @@ namespace VisualizationDebug.WalkThrough
             var tEA = TimeSpanEventArgs.Send(TimeSpan.Zero);
             _controller.StartEvent("WTLevelTimerValueGet", this, tEA);
             _controller.StartEvent("WTLevelTimerValueSet", this, tEA);
-            var vv = new WTVictoryView(_controller);
+            new WTVictoryView(_controller);
             var eventArgs = new WTVictoryViewEventArgs();
             mapModel.FillVictoryEA(eventArgs);
             eventArgs.SecretsFounded = SecretGetCount;
             eventArgs.SparesGet = SpareGetCount;
-            int c1 = 0;
+            int spareScore = 0;
             // Guards against dividing by zero on a level with no spares. The spare bonus is then
             // 0.
             if (eventArgs.SparesAll > 0)
             {
                 // Spare bonus scales linearly to 500. For example, 3 of 4 spares gives 3.0/4*500 =
                 // 375. The cast truncates the result.
-                c1 = (int)(eventArgs.SparesGet * 1.0 / eventArgs.SparesAll * 500);
+                spareScore = (int)(eventArgs.SparesGet * 1.0 / eventArgs.SparesAll * 500);
             }
             eventArgs.Time = tEA.Time;
             eventArgs.CountShots = 0;
-            eventArgs.scores2 = 0;
+            eventArgs.PatronScore = 0;
             eventArgs.CountWallCrashes = 0;
 
             eventArgs.LevelNum = mapModel.Level;
@@ -256,7 +256,7 @@ namespace VisualizationDebug.WalkThrough
 
             // Example: 2 secrets, 375 spare bonus, 1000 level score and 300 time score give
             // 200+375+0+1000+300 = 1875.
-            eventArgs.scores = eventArgs.SecretsFounded*100 + c1 + eventArgs.scores2 + eventArgs.LevelScore + eventArgs.LevelTimeScore;
+            eventArgs.TotalScore = eventArgs.SecretsFounded*100 + spareScore + eventArgs.PatronScore + eventArgs.LevelScore + eventArgs.LevelTimeScore;
 
             // Full ending only when every map has a nonzero best time. A best time of exactly zero
             // counts as not completed.
@@ -270,7 +270,7 @@ namespace VisualizationDebug.WalkThrough
                 }
             }
             eventArgs.FullEnding = all;
-            var intScore = IntegerEventArgs.Send(eventArgs.scores);
+            var intScore = IntegerEventArgs.Send(eventArgs.TotalScore);
             _controller.StartEvent("WTScoreAdd", this, intScore);
             // The score event is stored rather than sent at once. The WTVictoryView created above
             // has already subscribed to "WTLevelFinishScore" and receives it when the store is
@@ -391,11 +391,10 @@ namespace VisualizationDebug.WalkThrough
             file.Save();
         }
 
-        private void SaveList(XmlDocument xdocs, XmlNode tmp1, object obj)
+        private void SaveList(XmlDocument document, XmlNode node, object obj)
         {
             // The saved objects must be strings. Any other type makes the cast throw.
-            string el = (string)obj;
-            WTXMLFileSave.AddAttribute(xdocs, tmp1, "count", el);
+            WTXMLFileSave.AddAttribute(document, node, "count", (string)obj);
         }
     }
 }
