@@ -25,7 +25,7 @@ namespace VisualizationDebug.WalkThrough
                 XmlDocument doc = new XmlDocument();
                 doc.Load(FileName);
 
-                // The root element, whatever declaration or comment comes before it.
+                // The root element's children, whatever declaration or comment comes before it.
                 for (var el = doc.DocumentElement.FirstChild; el != null; el = el.NextSibling)
                 {
                     if (el.NodeType == XmlNodeType.Comment) continue;
